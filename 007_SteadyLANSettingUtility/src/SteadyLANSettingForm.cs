@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+using MivaDex.StarIO;
+
+namespace SteadyLANSettingUtility
+{
+	public partial class SteadyLANSettingForm : Form , ISteadyLANSettingForm
+	{
+	}
+}
