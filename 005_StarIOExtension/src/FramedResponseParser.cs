@@ -48,7 +48,7 @@ class FramedResponseParser : IResponseParser, IPeripheralCommandParser
                     var checkLength = (response[i + 4] & 0xFF) + ((response[i + 5] & 0xFF) * 256);
                     // A header whose declared payload would not fit is skipped and the scan goes
                     // on, so a later complete frame can still match.
-                    if (checkLength + HeaderLength > responseLength) { continue; }
+                    if (i + HeaderLength + checkLength > responseLength) { continue; }
 
                     PayloadOffset = i + HeaderLength;
                     PayloadLength = checkLength;

@@ -1020,7 +1020,7 @@ internal class RasterEncoder
         }
     }
 
-    private static void FlushRasterFeed(List<byte> commands, ref int lines)
+    internal static void FlushRasterFeed(List<byte> commands, ref int lines)
     {
         AppendFeedCommands(commands, lines, 73);
         lines = 0;
@@ -1031,7 +1031,7 @@ internal class RasterEncoder
         AppendFeedCommands(commands, lines, 73);
     }
 
-    private static void FlushBitmapFeed(List<byte> commands, ref int lines)
+    internal static void FlushBitmapFeed(List<byte> commands, ref int lines)
     {
         while (lines != 0)
         {
@@ -1057,7 +1057,7 @@ internal class RasterEncoder
         }
     }
 
-    private static void FlushDotFeed(List<byte> commands, ref int lines)
+    internal static void FlushDotFeed(List<byte> commands, ref int lines)
     {
         AppendFeedCommands(commands, lines, 74);
         lines = 0;
@@ -1074,7 +1074,7 @@ internal class RasterEncoder
         lines = 0;
     }
 
-    private static void FlushBitImageFeed(List<byte> commands, ref int lines)
+    internal static void FlushBitImageFeed(List<byte> commands, ref int lines)
     {
         AppendFeedCommands(commands, lines, 74);
         lines = 0;
