@@ -85,6 +85,7 @@ namespace StarIOExtension.Tests
 		{
 			IResponseParser parser = new PayloadResponseParser();
 
+			Assert.Equal("1B 1D 42 32", Hex(parser.SendCommands));
 			Assert.Equal(ParseResult.Success, parser.Parse(new byte[] { 0x1B, 0x1D, 0x42, 0x32, 0x02, 0x00, 0x78, 0x79 }, 8));
 			Assert.Equal("78 79", Hex(parser.Payload));
 		}
