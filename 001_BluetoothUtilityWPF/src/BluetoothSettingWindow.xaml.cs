@@ -301,6 +301,9 @@ namespace Bluetooth_Utility_WPF
             // No separator is inserted, so model "X" and firmware "1.0" show as "XVer1.0".
             ModuleInformationTextBlock.Text = modelName + "Ver" + firmware;
 
+            // PIN コードの入力制限は機種で決まる
+            SetPinCodeFilter(result.FirmwareInformation);
+
             // New Pairing Permission ／ New Discovery Permission の取得
             NewPairingPermissionType newPairingPermissionType = GetNewPairingPermissionType(result.FirmwareInformation);
 

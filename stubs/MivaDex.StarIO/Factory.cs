@@ -1,6 +1,7 @@
 // Stand-in for the printer-port SDK (the maker's library cannot be had here): the port factory
-// and the port. Only "TCP:<host>" port names are served: they connect to <host> on the TCP port
-// that the environment variable STARIO_TCP_PORT names (default 9100). SearchPrinter asks each
+// and the port. "TCP:<host>" port names connect to <host> on the TCP port that the environment
+// variable STARIO_TCP_PORT names (default 9100). A Bluetooth virtual COM port "BT:<COM port>"
+// stands for the printer on the host STARIO_BT_HOST (default 127.0.0.1). SearchPrinter asks each
 // host of the comma list STARIO_SEARCH_HOSTS (default 127.0.0.1).
 // Firmware information, status and search answers come from this stand-in's own text queries
 // ("FIRMWARE\n", "STATUS\n", "INFO\n"), which stubs/PrinterStandIn answers with "key=value"
@@ -37,10 +38,16 @@ namespace MivaDex.StarIO
     internal class TcpPortFactory : IFactory
     {
         private const string TcpPrefix = "TCP:";
+        private const string BluetoothPrefix = "BT:";
         private const int SearchTimeoutMillis = 1000;
 
         public IPort GetPort(string portName, string portSettings, int timeoutMillis)
         {
+            if (portName != null && portName.StartsWith(BluetoothPrefix, StringComparison.OrdinalIgnoreCase))
+            {
+                string btHost = Environment.GetEnvironmentVariable("STARIO_BT_HOST");
+                portName = TcpPrefix + (string.IsNullOrEmpty(btHost) ? "127.0.0.1" : btHost);
+            }
             if (portName == null || !portName.StartsWith(TcpPrefix, StringComparison.OrdinalIgnoreCase))
             {
                 throw new PortException("Port not found: " + portName);
