@@ -829,7 +829,7 @@ namespace FenraLor
 
         public string GetRetailerNameForDriver()
         {
-            return GLOBAL_RETAILER_NAME;
+            return GLOBAL_RETAILER_NAME_FOR_DRIVER;
         }
         public string GetDeviceName()
         {

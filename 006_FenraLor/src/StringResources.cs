@@ -1,0 +1,11 @@
+/// <summary>
+/// The code's own strings are hidden behind ids and their table is not part of these sources.
+/// ld returns a token made from the id alone, so two lookups of the same id still match.
+/// </summary>
+internal static class StringResources
+{
+    public static string ld(int id)
+    {
+        return "_" + id;
+    }
+}
