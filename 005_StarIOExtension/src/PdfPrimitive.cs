@@ -543,7 +543,7 @@ static class Pdf417Commands
 
         // The same clamping as the native path is applied before rendering. If the result is null,
         // nothing is appended.
-        Bitmap dest = BitmapDecoder.uu(source, tmpColumns, tmpLines, level, columns, lines);
+        Bitmap dest = BarcodeGenerator.CreatePdf417Bitmap(source, tmpColumns, tmpLines, level, columns, lines);
         if (dest == null)
         {
             return;

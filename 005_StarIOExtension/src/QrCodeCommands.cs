@@ -82,7 +82,7 @@ internal class QrCodeCommands
 		}
 
 		// A null bitmap means nothing can be drawn, so nothing is written.
-		bitmap = BitmapDecoder.CreateQrCodeBitmap(data, model, level, cell);
+		bitmap = BarcodeGenerator.CreateQrCodeBitmap(data, model, level, cell);
 
 		if (null == bitmap)
 		{

@@ -130,17 +130,27 @@ internal static class BarcodeGenerator
         }
     }
 
-    [DllImport("GenerateBarcode.dll", EntryPoint="InitializeQrCode")]
-    private static extern void InitializeQrCode(IntPtr param); 
+    // GenerateBarcode.dll is the maker's native library; here its managed stand-in
+    // (stubs/GenerateBarcode) does the work on the same blocks.
+    private static void InitializeQrCode(IntPtr param)
+    {
+        GenerateBarcode.EntryPoints.InitializeQrCode(param);
+    }
 
-    [DllImport("GenerateBarcode.dll", EntryPoint="GenerateQrCode")]
-    private static extern UInt32 GenerateQrCode(IntPtr param);  
+    private static UInt32 GenerateQrCode(IntPtr param)
+    {
+        return GenerateBarcode.EntryPoints.GenerateQrCode(param);
+    }
 
-    [DllImport("GenerateBarcode.dll", EntryPoint="InitializePdf417")]
-    private static extern void InitializePdf417(IntPtr param);   
+    private static void InitializePdf417(IntPtr param)
+    {
+        GenerateBarcode.EntryPoints.InitializePdf417(param);
+    }
 
-    [DllImport("GenerateBarcode.dll", EntryPoint="GeneratePdf417")]
-    private static extern UInt32 GeneratePdf417(IntPtr param);  
+    private static UInt32 GeneratePdf417(IntPtr param)
+    {
+        return GenerateBarcode.EntryPoints.GeneratePdf417(param);
+    }
 
     public static Bitmap CreateQrCodeBitmap(byte[] data, 
                                             MivaDex.StarIOExtension.QrCodeModel model, 
