@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Globalization;
 using BackupUtility.Properties;
+using MivaDex.Helpers.MsgBox;
 
 
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using BackupUtility.Properties;
+using MivaDex.Helpers.MsgBox;
 
 
 namespace BackupUtility

@@ -84,7 +84,7 @@ namespace SteadyLANSettingUtility
 
         public static bool IsAppAlreadyRunning()
         {
-            IMsgBox msgBox = Factory.I.New_MsgBoxProvider();
+            IMsgBoxProvider msgBox = Factory.I.New_MsgBoxProvider();
             string mutexName = "Global\\MivaDex.RemoteConfigSetting.Star mPOP.Program.IsAppAlreadyRunning.NamedMutex";
             string caption = Properties.Resources.String_Form_Title_SingleModelRelease;
 

@@ -1,8 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
-using BackupUtility.Properties;
 
-namespace BackupUtility
+namespace MivaDex.Helpers.MsgBox
 {
     public interface IFactory
     {
