@@ -1,8 +1,11 @@
 // Stand-in for the cloud IoT device client library (the package is not served here), with only
-// the members 006_FenraLor calls. Create keeps the host name and the device's credentials;
-// ReceiveAsync waits for a cloud-to-device message. No hub hands messages to this client yet,
-// so ReceiveAsync waits until the client is closed and then fails, as a closed client does.
+// the members 006_FenraLor calls. It takes cloud-to-device messages from the cloud-service
+// stand-in (stubs/CloudStandIn) over HTTP instead of AMQP: the host name is that stand-in's
+// host:port. ReceiveAsync waits for a message (null when none came within the stand-in's wait),
+// CompleteAsync tells the stand-in the message was handled, CloseAsync ends receiving: the
+// stand-in answers this client's waiting receive with no message, and later calls fail.
 using System;
+using System.Net;
 using System.Threading.Tasks;
 
 namespace Microsoft.Azure.Devices.Client
@@ -18,14 +21,14 @@ namespace Microsoft.Azure.Devices.Client
 
     public class DeviceAuthenticationWithRegistrySymmetricKey : IAuthenticationMethod
     {
-        private readonly string deviceId;
-        private readonly string key;
-
         public DeviceAuthenticationWithRegistrySymmetricKey(string deviceId, string key)
         {
-            this.deviceId = deviceId;
-            this.key = key;
+            DeviceId = deviceId;
+            Key = key;
         }
+
+        internal string DeviceId { get; private set; }
+        internal string Key { get; private set; }
     }
 
     public class Message
@@ -37,6 +40,8 @@ namespace Microsoft.Azure.Devices.Client
             bytes = byteArray;
         }
 
+        internal string LockToken { get; set; }
+
         public byte[] GetBytes()
         {
             return bytes;
@@ -45,39 +50,75 @@ namespace Microsoft.Azure.Devices.Client
 
     public class DeviceClient
     {
-        private readonly string hostName;
-        private readonly IAuthenticationMethod authenticationMethod;
-        private readonly TransportType transportType;
-        private readonly TaskCompletionSource<Message> closed = new TaskCompletionSource<Message>();
+        private readonly string deviceAddress;
+        private readonly string key;
+        private readonly string clientId = Guid.NewGuid().ToString("N");
+        private volatile bool closed;
 
-        private DeviceClient(string hostName, IAuthenticationMethod authenticationMethod, TransportType transportType)
+        private DeviceClient(string hostName, DeviceAuthenticationWithRegistrySymmetricKey authentication)
         {
-            this.hostName = hostName;
-            this.authenticationMethod = authenticationMethod;
-            this.transportType = transportType;
+            deviceAddress = "http://" + hostName + "/devices/" + Uri.EscapeDataString(authentication.DeviceId);
+            key = authentication.Key;
         }
 
         public uint OperationTimeoutInMilliseconds { get; set; }
 
         public static DeviceClient Create(string hostName, IAuthenticationMethod authenticationMethod, TransportType transportType)
         {
-            return new DeviceClient(hostName, authenticationMethod, transportType);
+            return new DeviceClient(hostName, (DeviceAuthenticationWithRegistrySymmetricKey)authenticationMethod);
         }
 
         public Task<Message> ReceiveAsync()
         {
-            return closed.Task;
+            return Task.Run(() =>
+            {
+                using (WebClient web = Open())
+                {
+                    byte[] body = web.DownloadData(deviceAddress + "/messages?client=" + clientId);
+                    string lockToken = web.ResponseHeaders["Lock-Token"];
+                    return lockToken == null ? null : new Message(body) { LockToken = lockToken };
+                }
+            });
         }
 
         public Task CompleteAsync(Message message)
         {
-            return Task.FromResult(0);
+            return Task.Run(() =>
+            {
+                using (WebClient web = Open())
+                {
+                    web.UploadData(deviceAddress + "/messages/" + message.LockToken, "DELETE", new byte[0]);
+                }
+            });
         }
 
+        /// <summary>Tells the stand-in before it returns, so no message is handed to this client afterwards.</summary>
         public Task CloseAsync()
         {
-            closed.TrySetException(new ObjectDisposedException(GetType().Name));
-            return Task.FromResult(0);
+            try
+            {
+                using (WebClient web = Open())
+                {
+                    closed = true;
+                    web.UploadData(deviceAddress + "/close?client=" + clientId, "POST", new byte[0]);
+                }
+                return Task.FromResult(0);
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
+        }
+
+        private WebClient Open()
+        {
+            if (closed)
+            {
+                throw new ObjectDisposedException(GetType().Name);
+            }
+            WebClient web = new WebClient();
+            web.Headers[HttpRequestHeader.Authorization] = key;
+            return web;
         }
     }
 }
