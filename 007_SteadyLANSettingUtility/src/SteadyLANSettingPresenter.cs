@@ -650,7 +650,7 @@ namespace SteadyLANSettingUtility
                         throw new PortException(string.Empty);
                     }
 
-                    receivedDataList = receivedDataList.GetRange(headerPatternPos + 2 + headerPattern.Count, fotterPatternPos - headerPatternPos - headerPattern.Count);
+                    receivedDataList = receivedDataList.GetRange(headerPatternPos + 2 + headerPattern.Count, fotterPatternPos - headerPatternPos - headerPattern.Count - 2);
 
                     // カンマ区切りでの機能文字列を配列に格納
                     List<string> ret = new List<string>(System.Text.Encoding.ASCII.GetString(receivedDataList.ToArray()).Split(','));
@@ -724,7 +724,7 @@ namespace SteadyLANSettingUtility
                 // The link is marked visited before opening, so it stays marked even when opening
                 // fails.
                 this.view.ManualLinkVisited = true;
-                if (Resources.Culture.EnglishName == "Japanese")
+                if ((Resources.Culture ?? System.Globalization.CultureInfo.CurrentUICulture).EnglishName == "Japanese")
                 {
                     System.Diagnostics.Process.Start("https://www.printer-manual.example/manual/ja/settings/SteadyLAN.htm");
                 }
