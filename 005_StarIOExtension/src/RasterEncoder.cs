@@ -484,6 +484,7 @@ internal class RasterEncoder
             bool hasData = FillRowBytes(ref data, ref index, ref rightmost, width, line + i, raster);
             if (!hasData)
             {
+                index -= (width + 7) / 8;
                 lineCount = i;
                 skipLine = hasData;
                 break;

@@ -120,6 +120,27 @@ namespace StarIOExtension.Tests
 		}
 
 		[Fact]
+		public void BitmapBlockEndingOnABlankRowHoldsOnlyTheRowsItCounts()
+		{
+			// 16 x 3: rows black, white, black.
+			Bitmap bitmap = new Bitmap(16, 3);
+			for (int x = 0; x < 16; x++)
+			{
+				bitmap.SetPixel(x, 0, Color.Black);
+				bitmap.SetPixel(x, 1, Color.White);
+				bitmap.SetPixel(x, 2, Color.Black);
+			}
+			ICommandBuilder escPos = StarIoExt.CreateCommandBuilder(Emulation.EscPos);
+			escPos.AppendBitmap(bitmap, false);
+			ICommandBuilder star = StarIoExt.CreateCommandBuilder(Emulation.StarPRNT);
+			star.AppendBitmap(bitmap, false);
+
+			// A one-row block, a one-dot feed for the blank row, then the last row's block.
+			Assert.Equal("1D 76 30 00 02 00 01 00 FF FF 1B 4A 01 1D 76 30 00 02 00 01 00 FF FF", Hex(escPos.Commands));
+			Assert.Equal("1B 1D 58 01 02 00 01 00 03 00 00 00 00 01 FF FF 1B 49 01 1B 1D 58 01 02 00 01 00 03 00 00 00 00 01 FF FF", Hex(star.Commands));
+		}
+
+		[Fact]
 		public void CutDrawerAndBuzzer()
 		{
 			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.StarPRNT);
@@ -133,7 +154,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void CustomerDisplayPassThrough()
 		{
-			IDisplayCommandBuilder display = new DisplayCommandBuilder();
+			IDisplayCommandBuilder display = StarIoExt.CreateDisplayCommandBuilder();
 			display.AppendClearScreen();
 			display.AppendSpecifiedPosition(3, 2);
 			display.Append(Ascii("Hi"));
@@ -144,7 +165,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void RawBuffer()
 		{
-			IPrintCommandBuilder buffer = new CommandBuffer();
+			IPrintCommandBuilder buffer = StarIoExt.CreateCommandBuffer();
 			buffer.AppendBytes(0x41);
 			buffer.AppendBytes(new byte[] { 0x42 });
 			buffer.AppendCommandB3();

@@ -16,7 +16,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void PlayStoredSoundAcceptsOnlyItsKeys()
 		{
-			IMelodySpeakerCommandBuilder builder = new BasicSoundCommands();
+			IMelodySpeakerCommandBuilder builder = StarIoExt.CreateBasicSoundCommands();
 			builder.AppendSound(new SoundSetting { SoundStorageArea = MelodySpeakerSoundStorageArea.Area2, SoundNumber = 3, Count = 2 });
 
 			Assert.Equal("1B 1D 73 4F 00 01 03 02 00 00 00 00 00", Hex(builder.Commands));
@@ -49,7 +49,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void UploadEightBitWaveFlipsTheSampleSign()
 		{
-			IMelodySpeakerCommandBuilder builder = new ExtendedSoundCommands();
+			IMelodySpeakerCommandBuilder builder = StarIoExt.CreateExtendedSoundCommands();
 			builder.AppendSoundData(Wave(1, new byte[] { 0x80, 0xFF, 0x00 }), new SoundSetting { Volume = SoundSetting.VolumeMax });
 
 			Assert.Equal("1B 1D 73 52 01 0F 03 00 00 00 7F 80", Hex(builder.Commands));
@@ -59,8 +59,8 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void StatusParsersReadTheConnectedBit()
 		{
-			IPeripheralConnectParser b1 = new StatusB1Parser();
-			IPeripheralConnectParser ba = new StatusBAParser();
+			IPeripheralConnectParser b1 = StarIoExt.CreateStatusB1Parser();
+			IPeripheralConnectParser ba = StarIoExt.CreateStatusBAParser();
 
 			Assert.Equal(ParseResult.Success, b1.Parse(new byte[] { 0x00, 0x1B, 0x1E, 0x42, 0x31, 0x06 }, 6));
 			Assert.True(b1.IsConnected);
@@ -72,7 +72,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void DisplayConnectionReplyMustHoldItsWholePayload()
 		{
-			IPeripheralCommandParser parser = new ConnectionResponseParser();
+			IPeripheralCommandParser parser = (IPeripheralCommandParser)StarIoExt.CreateConnectionResponseParser();
 			byte[] reply = { 0x1B, 0x1D, 0x29, 0x49, 0x03, 0x00, 0x34, 0x02, 0x00, 0x41, 0x42 };
 
 			Assert.Equal("1B 1D 29 49 03 00 34 00 00", Hex(parser.SendCommands));
@@ -83,7 +83,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void FramedReplyPayload()
 		{
-			IResponseParser parser = new PayloadResponseParser();
+			IResponseParser parser = StarIoExt.CreatePayloadResponseParser();
 
 			Assert.Equal("1B 1D 42 32", Hex(parser.SendCommands));
 			Assert.Equal(ParseResult.Success, parser.Parse(new byte[] { 0x1B, 0x1D, 0x42, 0x32, 0x02, 0x00, 0x78, 0x79 }, 8));
@@ -93,7 +93,7 @@ namespace StarIOExtension.Tests
 		[Fact]
 		public void FramedReplyAfterAnIncompleteHeaderIsFound()
 		{
-			IResponseParser parser = new PayloadResponseParser();
+			IResponseParser parser = StarIoExt.CreatePayloadResponseParser();
 			// The first header, at offset 2, announces 8 bytes, more than follow it.
 			byte[] reply = { 0x00, 0x00, 0x1B, 0x1D, 0x42, 0x32, 0x08, 0x00, 0x1B, 0x1D, 0x42, 0x32, 0x01, 0x00, 0x41 };
 

@@ -26,5 +26,45 @@ namespace MivaDex.StarIOExtension
 					throw new ArgumentOutOfRangeException("emulation");
 			}
 		}
+
+		public static IDisplayCommandBuilder CreateDisplayCommandBuilder()
+		{
+			return new DisplayCommandBuilder();
+		}
+
+		public static IMelodySpeakerCommandBuilder CreateBasicSoundCommands()
+		{
+			return new BasicSoundCommands();
+		}
+
+		public static IMelodySpeakerCommandBuilder CreateExtendedSoundCommands()
+		{
+			return new ExtendedSoundCommands();
+		}
+
+		public static IPeripheralConnectParser CreateConnectionResponseParser()
+		{
+			return new ConnectionResponseParser();
+		}
+
+		public static IPeripheralConnectParser CreateStatusB1Parser()
+		{
+			return new StatusB1Parser();
+		}
+
+		public static IPeripheralConnectParser CreateStatusBAParser()
+		{
+			return new StatusBAParser();
+		}
+
+		public static IResponseParser CreatePayloadResponseParser()
+		{
+			return new PayloadResponseParser();
+		}
+
+		public static IPrintCommandBuilder CreateCommandBuffer()
+		{
+			return new CommandBuffer();
+		}
 	}
 }
