@@ -101,6 +101,7 @@ class CouponPrinter
                                     message.Coupon = Convert.ToBase64String(escpos.BuildRasterCommandsA());
                                     message.CouponRaster = Convert.ToBase64String(escpos.BuildRasterPrintCommands(false));
                                     message.CouponRasterDouble = Convert.ToBase64String(escpos.BuildRasterPrintCommands(true));
+                                    message.CouponESCPOS = Convert.ToBase64String(escpos.BuildRasterCommandsB());
                                 }
                                 else
                                 {
@@ -111,6 +112,7 @@ class CouponPrinter
                                         message.Coupon = Convert.ToBase64String(ms.ToArray());
                                         message.CouponRaster = Convert.ToBase64String(ms.ToArray());
                                         message.CouponRasterDouble = Convert.ToBase64String(ms.ToArray());
+                                        message.CouponESCPOS = Convert.ToBase64String(ms.ToArray());
                                     }
                                 }
                             }
@@ -566,9 +568,9 @@ class CouponPrinter
 
                 if (message.StartTime != message.EndTime)
                 {
-                    start = DateTime.Parse("1 " + message.StartTime);
-                    end = DateTime.Parse("1 " + message.EndTime);
-                    DateTime time = DateTime.Parse("1 " + now.ToShortTimeString());
+                    start = DateTime.Parse("1/1/1 " + message.StartTime);
+                    end = DateTime.Parse("1/1/1 " + message.EndTime);
+                    DateTime time = DateTime.Parse("1/1/1 " + now.ToShortTimeString());
                     if (start < end)
                     {
                         if ((start <= time) && (time < end))

@@ -104,22 +104,42 @@ namespace FenraLor.Tests
             Assert.Equal("", function.GetCouponRaster());
         }
 
+        [Fact]
+        public void StoredCouponComesBackInsideItsDailyHoursAsRasterAndGsV0Bands()
+        {
+            string path = Path.Combine(CloudTests.NewFolder(), "Configuration.xml");
+            DateTime now = DateTime.Now;
+            using (CloudService cloud = CloudTests.StartCloud())
+            {
+                Store(path, "now", CloudTests.CouponUrl(cloud), "01/01/2000", "12/31/2099", now.AddHours(-1).ToString("HH:mm"), now.AddHours(1).ToString("HH:mm"));
+                Store(path, "later", CloudTests.CouponUrl(cloud), "01/01/2000", "12/31/2099", now.AddHours(1).ToString("HH:mm"), now.AddHours(2).ToString("HH:mm"));
+            }
+
+            var function = new Function();
+            function.LoadConfiguration001(path);
+            Assert.Equal(40 + 10, Convert.FromBase64String(function.GetCouponRaster()).Length);
+            // One GS v 0 band of 24 rows: the image's two rows, zero rows to fill it, then feed and cut.
+            byte[] band = new byte[] { 0x1D, 0x76, 0x30, 0x30, 0x02, 0x00, 0x18, 0x00 }.Concat(Repeat(new byte[] { 0xFF, 0x00 }, 2))
+                .Concat(new byte[22 * 2]).Concat(new byte[] { 0x0A, 0x1D, 0x56, 0x42, 0x00 }).ToArray();
+            Assert.Equal(band, Convert.FromBase64String(function.GetCouponESCPOS()));
+        }
+
         static byte[] Repeat(byte[] row, int count)
         {
             return Enumerable.Repeat(row, count).SelectMany(b => b).ToArray();
         }
 
         /// <summary>A Store coupon message for the url, shown every day between the dates.</summary>
-        internal static string CouponMessage(string id, string url, string startDate, string endDate)
+        internal static string CouponMessage(string id, string url, string startDate, string endDate, string startTime = "00:00", string endTime = "00:00")
         {
             return "{\"id\":\"" + id + "\",\"print_timing\":\"Store\",\"url\":\"" + url + "\",\"priority\":1,"
-                + "\"start_date\":\"" + startDate + "\",\"end_date\":\"" + endDate + "\",\"start_time\":\"00:00\",\"end_time\":\"00:00\","
+                + "\"start_date\":\"" + startDate + "\",\"end_date\":\"" + endDate + "\",\"start_time\":\"" + startTime + "\",\"end_time\":\"" + endTime + "\","
                 + "\"days\":\"sun,mon,tue,wed,thu,fri,sat\",\"limit_per_day\":0}";
         }
 
-        static void Store(string path, string id, string url, string startDate, string endDate)
+        static void Store(string path, string id, string url, string startDate, string endDate, string startTime = "00:00", string endTime = "00:00")
         {
-            string message = CouponMessage(id, url, startDate, endDate);
+            string message = CouponMessage(id, url, startDate, endDate, startTime, endTime);
             Assert.True(CouponPrinter.ApplyCouponMessage(new Function.C2DContent { Function = "2DBarcode", Message = message }, path));
         }
     }
