@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,7 +29,8 @@ namespace Bluetooth_Utility_WPF
 
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
-            if (!Accept(e.Text))
+            // Enter や Esc などの制御文字は 1 行のテキストに入らないため、判定しない
+            if (!e.Text.All(char.IsControl) && !Accept(e.Text))
             {
                 e.Handled = true;
             }
