@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using MivaDex.Helpers.MsgBox;
@@ -143,6 +145,29 @@ namespace BackupUtility.Tests
             Assert.False(stored.LastButtonYes);
             Assert.Equal(1, info.Shown);
             Assert.False(Util.GetDontShowMeDialogAgainJsonFile("Other Printer").DontShoeMeBackupDialogAgain);
+        }
+
+        [Fact]
+        public void DriverModeBoxUnderAJapaneseCultureIsJapanese()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ja-JP");
+            try
+            {
+                new Manager(new[] { "BackupUtility.exe", "/PrinterDriver", "/Backup", "Japanese Printer" });
+                using (var dialog = new MessageBoxWithCheckBox())
+                {
+                    Assert.Equal("バックアップユーティリティ", dialog.Text);
+                    Assert.Equal("このプリンターの設定をいまバックアップしますか?", dialog.Controls["label_text"].Text);
+                    Assert.Equal("はい|いいえ", dialog.Controls["button_Yes"].Text + "|" + dialog.Controls["button_No"].Text);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
         }
 
         // Answers every box with one result and counts them (through Factory.I or Manager.msgBoxProvider).

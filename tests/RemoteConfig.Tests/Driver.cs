@@ -12,7 +12,8 @@ namespace RemoteConfig.Tests
     /// The program the tests start: it runs RemoteConfig's own start (Program.Main) with this
     /// process's command line. Message boxes are answered OK through MsgBox.Factory.I and written
     /// to stdout ("MSG caption|text"); once the window is idle it writes the radio buttons
-    /// ("STATE enable disable") and takes the next command from stdin: reload, store-disable, close.
+    /// ("STATE enable disable") and takes the next command from stdin: reload, store-disable, close,
+    /// texts (writes "TEXTS group box|Store button").
     /// "END culture" follows when the start returns.
     /// </summary>
     public static class Driver
@@ -58,6 +59,10 @@ namespace RemoteConfig.Tests
             else if (command == "reload")
             {
                 Find<Button>(form, "ReloadSettings_btn").PerformClick();
+            }
+            else if (command == "texts")
+            {
+                Console.WriteLine("TEXTS " + Find<GroupBox>(form, "groupBox1").Text + "|" + Find<Button>(form, "StoreSettings_btn").Text);
             }
             Console.WriteLine("STATE " + Find<RadioButton>(form, "Enable_radioButton").Checked + " " + Find<RadioButton>(form, "Disable_radioButton").Checked);
             busy = false;

@@ -101,8 +101,15 @@ namespace RemoteConfig.Tests
             string key = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "mivadex", "star mpop", "printerutility", "localhandler");
             Directory.CreateDirectory(key);
             File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"PrimaryLanguageId\" type=\"string\">ja-JP</value></values>");
-            Start("");
+            printer.Values[0x38] = 0x01;
+            Start("/p TCP:127.0.0.1 /s \"\" /t 5000");
+            WaitFor("STATE");
 
+            process.StandardInput.WriteLine("texts");
+            Assert.Equal("TEXTS 設定|保存", WaitFor("TEXTS"));
+            process.StandardInput.WriteLine("store-disable");
+            Assert.StartsWith("MSG 成功|設定を保存しました。", WaitFor("MSG"));
+            process.StandardInput.WriteLine("close");
             Assert.Equal("END ja-JP", WaitFor("END"));
         }
 

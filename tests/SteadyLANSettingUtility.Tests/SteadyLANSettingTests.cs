@@ -198,6 +198,8 @@ namespace SteadyLANSettingUtility.Tests
                 {
                     session.OpenDialog();
                     Assert.Equal("ja", Resources.Culture.Name);
+                    Assert.Equal("エラー", Resources.String_MessageBoxCaption_Error);
+                    Assert.Equal("SteadyLAN 設定ユーティリティ(Windows)|保存", session.On(() => session.Discovery.Text + "|" + Session.Find<Button>(session.Dialog, "StoreSetting_button").Text));
                     Assert.Equal("ja", OpenManual(session));
                 }
             }
