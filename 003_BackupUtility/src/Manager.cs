@@ -219,7 +219,9 @@ namespace BackupUtility
 
                 //バックアップされたデータが有効か確認する
                 //雑な処理ですが(途中でエラーが出ていないかの確認はできない。)
-                if (Util.IsExsitFile(psFileNamePath) && Util.IsExsitFile(regFileNamePath))
+                if (Util.IsExsitFile(psFileNamePath) && Util.IsExsitFile(regFileNamePath)
+                    && File.GetLastWriteTime(psFileNamePath).CompareTo(psBeforeBackupDate) > 0
+                    && File.GetLastWriteTime(regFileNamePath).CompareTo(regBeforeBackupDate) > 0)
                 {
                     //Driver->リストア->からの呼び出し以外は、バックアップ完了後に以下のメッセージBOXを出す。
                     if (usePrinterDriver && !printerDeviceSettings)
@@ -251,11 +253,11 @@ namespace BackupUtility
             catch (Exception exc)
             {
                 // Any exception is shown in a plain MessageBox rather than through msgBoxProvider,
-                // and the method then returns 0.
+                // and the method then returns 5: no backup was made.
                 MessageBox.Show(exc.Message, "Result");
             }
 
-            return 0;
+            return 5;
         }
         /// <summary>
         /// BackupUtilityから受け取ったパラメータでプリンタのバックアップを読み込んで復元します。
@@ -315,10 +317,9 @@ namespace BackupUtility
             }
             catch
             {
-
+                // The restore did not finish: the backup could not be restored.
+                return 1;
             }
-            // Reached both after success and after any exception caught above, so 0 alone does not
-            // show that the restore worked.
             return 0;
         }
     }

@@ -100,6 +100,28 @@ namespace BackupUtility.Tests
         }
 
         [Fact]
+        public void BackupThatFailsGives5AndRestoreThatFailsGives1()
+        {
+            // The backup folder cannot be made where a file stands; the plain box of the error is closed when it shows.
+            Directory.CreateDirectory(root);
+            string file = Path.Combine(root, "a-file");
+            File.WriteAllText(file, "");
+            var manager = new Manager(new[] { "BackupUtility.exe", "/Normal", "/Backup", "Failing Printer", "-", file });
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Close(); };
+                timer.Start();
+                Assert.Equal(5, manager.Save());
+            }
+
+            MakeQueue("Broken Printer", "USB001", "80mm", 100, new byte[] { 1, 2 });
+            string folder = Path.Combine(root, "broken");
+            Assert.Equal(0, Run("/Normal", "/Backup", "Broken Printer", "-", folder));
+            File.AppendAllText(Path.Combine(folder, "backup.reg"), "\"Count\"=dword:zz\r\n", System.Text.Encoding.Unicode);
+            Assert.Equal(1, Run("/Normal", "/Restore", "Broken Printer", "-", folder));
+        }
+
+        [Fact]
         public void DriverModeOverwriteAnsweredNoGives7AndLeavesTheFiles()
         {
             var manager = new Manager(new[] { "BackupUtility.exe", "/PrinterDriver", "/Backup", "Guard Printer" });
