@@ -372,36 +372,35 @@ namespace MivaDex.Helpers.MsgBox
         //親を指定しない呼び出し
         DialogResult IMsgBoxProvider.Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            MsgBox msgBox = new MsgBox(text, caption, buttons, icon);
-           
-            // Without an owner, ShowDialog uses the currently active window as owner.
-            msgBox.ShowDialog();
-            return msgBox.DialogResult;
+            using (MsgBox msgBox = new MsgBox(text, caption, buttons, icon))
+            {
+                // Without an owner, ShowDialog uses the currently active window as owner.
+                msgBox.ShowDialog();
+                return msgBox.DialogResult;
+            }
         }
 
         //親の指定もできるように
         System.Windows.Forms.DialogResult IMsgBoxProvider.Show(IWin32Window parentWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            MsgBox msgBox = new MsgBox(text, caption, buttons, icon);
-            msgBox.ShowDialog(parentWindow);
-            return msgBox.DialogResult;
+            using (MsgBox msgBox = new MsgBox(text, caption, buttons, icon))
+            {
+                msgBox.ShowDialog(parentWindow);
+                return msgBox.DialogResult;
+            }
         }
 
         //着地地点を確定
         System.Windows.Forms.DialogResult IMsgBoxProvider.Show(System.Drawing.Point centerlocation, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            MsgBox msgBox = new MsgBox(text, caption, buttons, icon);
-            // Show is modeless and returns at once, so the result returned is the one the form
-            // holds before any answer, which is None. Location is assigned only after the form is
-            // already visible.
-            msgBox.Show();
-
-
-            msgBox.Location = centerlocation ;
-
-
-
-            return msgBox.DialogResult;
+            using (MsgBox msgBox = new MsgBox(text, caption, buttons, icon))
+            {
+                // The box is placed at the location before it is shown, then waits for the answer.
+                msgBox.StartPosition = FormStartPosition.Manual;
+                msgBox.Location = centerlocation;
+                msgBox.ShowDialog();
+                return msgBox.DialogResult;
+            }
 
         }//function
     }// MsgBoxProvider

@@ -14,7 +14,7 @@ namespace MivaDex.Helpers.Tests
         // Shows a box the way 004 and 007 do (owner may be null) and lets `answer` act on it once
         // it is on screen. A box still open 5 s later is closed, so a lost answer fails the test
         // instead of hanging it.
-        private static DialogResult ShowAndAnswer(MessageBoxButtons buttons, Action<MsgBoxForm> answer)
+        private static DialogResult ShowAndAnswer(MessageBoxButtons buttons, Action<MsgBoxForm> answer, System.Drawing.Point? location = null)
         {
             using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
             {
@@ -39,7 +39,9 @@ namespace MivaDex.Helpers.Tests
                     }
                 };
                 timer.Start();
-                DialogResult result = Factory.I.New_MsgBoxProvider().Show(null, "text", "caption", buttons, MessageBoxIcon.Question);
+                IMsgBoxProvider provider = Factory.I.New_MsgBoxProvider();
+                DialogResult result = location == null ? provider.Show(null, "text", "caption", buttons, MessageBoxIcon.Question)
+                    : provider.Show(location.Value, "text", "caption", buttons, MessageBoxIcon.Question);
                 if (failure != null)
                     throw failure;
                 return result;
@@ -78,6 +80,20 @@ namespace MivaDex.Helpers.Tests
                 Assert.Equal("button_Right", rightmost);
                 Assert.Equal((DialogResult)Enum.Parse(typeof(DialogResult), names[i]), result);
             }
+        }
+
+        [Fact]
+        public void BoxAtALocationStandsThereAndWaitsForTheAnswer()
+        {
+            System.Drawing.Point shownAt = System.Drawing.Point.Empty;
+            DialogResult result = ShowAndAnswer(MessageBoxButtons.YesNo, box =>
+            {
+                shownAt = box.Location;
+                VisibleButtons(box)[1].PerformClick();
+            }, new System.Drawing.Point(40, 60));
+
+            Assert.Equal(DialogResult.No, result);
+            Assert.Equal(new System.Drawing.Point(40, 60), shownAt);
         }
 
         // Without a window manager nothing gives the box the X input focus, and SendKeys types
