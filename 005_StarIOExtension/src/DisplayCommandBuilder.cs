@@ -181,7 +181,7 @@ class DisplayCommandBuilder : IDisplayCommandBuilder
 
     public void AppendHomePosition()
     {
-        Append(new byte[] { 0x1B, 0x5B, 0x48, (byte)'\'' });
+        Append(new byte[] { 0x1B, 0x5B, 0x48 });
     }
 
     public void AppendTurnOn(bool turnOn)

@@ -59,7 +59,7 @@ internal class FullCommandBuilder : CommandBuilderBase
 	}
 
 	/// <summary>
-	/// Despite the name, the line count is sent to a justification writer, not a feed.
+	/// The line count goes out as ESC a n, which feeds n lines in the Star command set.
 	/// </summary>
 	public override void AppendLineFeed(int line)
 	{

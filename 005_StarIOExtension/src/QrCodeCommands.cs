@@ -124,15 +124,15 @@ internal class QrCodeCommands
 		}
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'4', (byte)0x00, (byte)'1', (byte)'A', dictionaryModel[model], (byte)0x00
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x04, (byte)0x00, (byte)'1', (byte)'A', dictionaryModel[model], (byte)0x00
 		});
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'3', (byte)0x00, (byte)'1', (byte)'E', dictionaryLevel[level]
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x03, (byte)0x00, (byte)'1', (byte)'E', dictionaryLevel[level]
 		});
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'3', (byte)0x00, (byte)'1', (byte)'C', (byte)cell
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x03, (byte)0x00, (byte)'1', (byte)'C', (byte)cell
 		});
 
 		// The length counts three bytes for the '1','P','0' prefix plus the data; 10 data bytes

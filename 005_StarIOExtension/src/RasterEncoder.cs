@@ -1071,7 +1071,7 @@ internal class RasterEncoder
 
     private static void FlushSpacingFeed(List<byte> commands, ref int lines)
     {
-        AppendFeedCommands(commands, lines, 51);
+        AppendFeedCommands(commands, lines, 74);
         lines = 0;
     }
 

@@ -66,11 +66,11 @@ internal class ReducedCommandBuilder : CommandBuilderBase
 	}
 
 	/// <summary>
-	/// Character spacing is sent through the unit feed writer, the same as AppendUnitFeed.
+	/// Text is dropped here, so character spacing writes nothing.
 	/// </summary>
 	public override void AppendCharacterSpace(int space)
 	{
-		UnitFeedCommands.WriteUnitFeedAlt(CommandBytes, space);
+		CharacterSpacingCommands.AppendCharacterSpacingNoop(CommandBytes, space);
 	}
 
 	public override void AppendLineSpace(int lineSpace)

@@ -265,8 +265,8 @@ internal class StarBarcodeEncoder
     }
 
     /// <summary>
-    /// Only Code93 and Code128 data are transformed before the Star command; every other symbology
-    /// is sent as given.
+    /// Only Code128 data are transformed before the Star command; every other symbology, Code93
+    /// among them, is sent as given.
     /// </summary>
     private static byte[] EncodeData(byte[] data, BarcodeSymbology symbology)
     {
@@ -275,7 +275,7 @@ internal class StarBarcodeEncoder
         switch (symbology)
         {
             case BarcodeSymbology.Code93: // Code 93
-                data1 = Code39Encoder.EncodeFullAscii(data);
+                data1 = data;
                 break;
 
             case BarcodeSymbology.Code128: // Code 128

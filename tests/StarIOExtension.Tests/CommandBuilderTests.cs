@@ -80,6 +80,26 @@ namespace StarIOExtension.Tests
 		}
 
 		[Fact]
+		public void QrCodeFunctionParametersCountInBinary()
+		{
+			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.EscPos);
+			builder.AppendQrCode(Ascii("AB"), QrCodeModel.No2, QrCodeLevel.M, 4);
+
+			// GS ( k pL pH: model (4 parameter bytes), level and cell size (3 each), store, print.
+			Assert.Equal("1D 28 6B 04 00 31 41 32 00 1D 28 6B 03 00 31 45 31 1D 28 6B 03 00 31 43 04 "
+				+ "1D 28 6B 05 00 31 50 30 41 42 1D 28 6B 03 00 31 51 30", Hex(builder.Commands));
+		}
+
+		[Fact]
+		public void StarCode93DataIsSentAsGiven()
+		{
+			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.StarPRNT);
+			builder.AppendBarcode(Ascii("a%b\t"), BarcodeSymbology.Code93, BarcodeWidth.Mode2, 40, true);
+
+			Assert.Equal("1B 62 37 32 32 28 61 25 62 09 1E", Hex(builder.Commands));
+		}
+
+		[Fact]
 		public void Pdf417()
 		{
 			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.StarPRNT);
@@ -141,6 +161,36 @@ namespace StarIOExtension.Tests
 		}
 
 		[Fact]
+		public void EscPosPageModeBitmapFeedsItsBlankBand()
+		{
+			// 8 x 26: a blank 24-row band, then two black rows.
+			Bitmap bitmap = new Bitmap(8, 26);
+			for (int y = 0; y < 26; y++)
+			{
+				for (int x = 0; x < 8; x++)
+				{
+					bitmap.SetPixel(x, y, y < 24 ? Color.White : Color.Black);
+				}
+			}
+			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.EscPos);
+			builder.BeginPageMode(new Rectangle(0, 0, 8, 26), BitmapConverterRotation.Normal);
+			builder.Clear();
+			builder.AppendBitmap(bitmap, false);
+
+			// ESC J 24 for the blank band, then the ESC * 33 band and ESC J 2 for its two rows.
+			Assert.Equal("1B 4A 18 1B 2A 21 08 00" + string.Concat(Enumerable.Repeat(" C0 00 00", 8)) + " 1B 4A 02", Hex(builder.Commands));
+		}
+
+		[Fact]
+		public void StarGraphicCharacterSpaceWritesNothing()
+		{
+			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.StarGraphic);
+			builder.AppendCharacterSpace(3);
+
+			Assert.Empty(builder.Commands);
+		}
+
+		[Fact]
 		public void CutDrawerAndBuzzer()
 		{
 			ICommandBuilder builder = StarIoExt.CreateCommandBuilder(Emulation.StarPRNT);
@@ -160,6 +210,15 @@ namespace StarIOExtension.Tests
 			display.Append(Ascii("Hi"));
 
 			Assert.Equal("1B 1D 42 40 0C 00 1B 5B 32 4A 1B 5B 02 3B 03 48 48 69", Hex(display.PassThroughCommands));
+		}
+
+		[Fact]
+		public void CustomerDisplayHomePosition()
+		{
+			IDisplayCommandBuilder display = StarIoExt.CreateDisplayCommandBuilder();
+			display.AppendHomePosition();
+
+			Assert.Equal("1B 5B 48", Hex(display.Commands));
 		}
 
 		[Fact]
