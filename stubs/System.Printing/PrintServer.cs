@@ -44,6 +44,12 @@ namespace System.Printing
 			}
 		}
 
+		/// <summary>
+		/// The stand-in holds no spooler handle to let go of.
+		/// </summary>
+		public void Dispose()
+		{
+		}
 	}
 
 	public class PrintQueue

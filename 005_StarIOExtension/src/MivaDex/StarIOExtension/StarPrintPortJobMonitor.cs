@@ -119,9 +119,10 @@ namespace MivaDex.StarIOExtension
                 return printQueues.ToArray();
             }
 
+            PrintServer printServer = null;
             try
             {
-                var printServer = new PrintServer();
+                printServer = new PrintServer();
 
                 // If there is a PrintQueue that matches with the port name, it is returned.
                 if (portAscendFormatType == PrintPortHelper.PortType.Usb)
@@ -146,6 +147,14 @@ namespace MivaDex.StarIOExtension
                 }
             }
             catch (Exception) { }
+            finally
+            {
+                // The queues handed out keep their own handles, so the server is released here.
+                if (printServer != null)
+                {
+                    printServer.Dispose();
+                }
+            }
 
             return printQueues.ToArray();
         }
@@ -239,6 +248,7 @@ namespace MivaDex.StarIOExtension
                         printQueue.Refresh();
                         var jobInfos = printQueue.GetPrintJobInfoCollection();
                         jobCount = jobCount + jobInfos.Count();
+                        printQueue.Dispose();
                     }
 
                     // On an exception this assignment is skipped, so the last count stays and no
