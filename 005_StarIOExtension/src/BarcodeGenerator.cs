@@ -230,6 +230,7 @@ internal static class BarcodeGenerator
                 {
                     ((IDisposable)g).Dispose();
                 }
+                bitmap.Dispose();
             }
 
             return resizeImage;
@@ -315,6 +316,7 @@ internal static class BarcodeGenerator
                 {
                     ((IDisposable)g).Dispose();
                 }
+                bitmap.Dispose();
             }
 
             return resizeImage;

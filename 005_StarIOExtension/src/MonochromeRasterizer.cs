@@ -42,11 +42,14 @@ class MonochromeRasterizer
             imageHeight = (int)(imageHeight * scaleRate);
         }
 
+        System.Drawing.Bitmap rotatedImage = bitmapImage;
         // Nearest-neighbour interpolation keeps hard pixel edges, so the printed grid holds no
         // blended in-between shades.
         bitmapImage = ResizeBitmap(bitmapImage, width, imageHeight);
+        rotatedImage.Dispose();
 
         this.Pixels = BitmapConvert2Array(bitmapImage);
+        bitmapImage.Dispose();
         this.Height = imageHeight;
         this.Width = width;
 
@@ -93,6 +96,7 @@ class MonochromeRasterizer
         System.Drawing.Graphics resizeGraphics = System.Drawing.Graphics.FromImage(resizeBitmap);
         resizeGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
         resizeGraphics.DrawImage(bitmap, 0, 0, resizeBitmap.Width, resizeBitmap.Height);
+        resizeGraphics.Dispose();
 
         return resizeBitmap;
     }

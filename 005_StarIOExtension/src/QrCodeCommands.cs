@@ -91,6 +91,7 @@ internal class QrCodeCommands
 
 		// The QR image is printed as raster lines, for printers with no QR command.
 		MonochromeRasterizer converter = new MonochromeRasterizer(bitmap, false, -1, true, BitmapConverterRotation.Normal);
+		bitmap.Dispose();
 
 		RasterEncoder.WriteRasterBitmapLines(byteList, converter, position, true);
 	}
