@@ -91,6 +91,7 @@ internal class QrCodeCommands
 
 		// The QR image is printed as raster lines, for printers with no QR command.
 		MonochromeRasterizer converter = new MonochromeRasterizer(bitmap, false, -1, true, BitmapConverterRotation.Normal);
+		bitmap.Dispose();
 
 		RasterEncoder.WriteRasterBitmapLines(byteList, converter, position, true);
 	}
@@ -124,15 +125,15 @@ internal class QrCodeCommands
 		}
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'4', (byte)0x00, (byte)'1', (byte)'A', dictionaryModel[model], (byte)0x00
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x04, (byte)0x00, (byte)'1', (byte)'A', dictionaryModel[model], (byte)0x00
 		});
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'3', (byte)0x00, (byte)'1', (byte)'E', dictionaryLevel[level]
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x03, (byte)0x00, (byte)'1', (byte)'E', dictionaryLevel[level]
 		});
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)'3', (byte)0x00, (byte)'1', (byte)'C', (byte)cell
+			CommandBytes.GroupSeparatorByte, (byte)'(', (byte)'k', (byte)0x03, (byte)0x00, (byte)'1', (byte)'C', (byte)cell
 		});
 
 		// The length counts three bytes for the '1','P','0' prefix plus the data; 10 data bytes
