@@ -551,12 +551,12 @@ class CouponPrinter
                 }
                 else if (end <= start)
                 {
-                    if ((start.Day == end.Day) && (start.Day > now.Day))
+                    if ((start.Date == end.Date) && (start.Date > now.Date))
                     {
                         throw new System.Exception(now.ToString() + "が" + start.ToString() + "から" + end.ToString());
                     }
                     
-                    if (((now.Day - start.Day) >= 2) || (((now.Day - start.Day) == 1) && (now.Hour >= start.Hour)))
+                    if (((now.Date - start.Date).Days >= 2) || (((now.Date - start.Date).Days == 1) && (now.Hour >= start.Hour)))
                     {
                         throw new System.Exception(now.ToString() + "が" + start.ToString() + "から" + end.ToString());
                     }

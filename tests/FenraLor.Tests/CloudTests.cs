@@ -111,6 +111,17 @@ namespace FenraLor.Tests
         }
 
         [Fact]
+        public void ServiceAccountValuesKeepQuotesAndBackslashes()
+        {
+            using (CloudService cloud = StartCloud())
+            {
+                Assert.Equal((int)Function.MethodResult.Success, new Function().CreateServiceAccount001("Shop \"A\\B\"", "user\\1", "se\"cret\\"));
+                Assert.Equal("Shop \"A\\B\"", cloud.Accounts["user\\1"].RetailerName);
+                Assert.Equal("se\"cret\\", cloud.Accounts["user\\1"].Password);
+            }
+        }
+
+        [Fact]
         public void LoginWithRefusedPasswordGivesAuthenticationCode()
         {
             CloudService cloud;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -86,10 +87,14 @@ namespace FenraLor.Tests
         public void StoredCouponComesBackInsideItsWindowOnly()
         {
             string path = Path.Combine(CloudTests.NewFolder(), "Configuration.xml");
+            // A one-day window on today's day of an earlier month is over.
+            DateTime now = DateTime.Now;
+            string monthAgo = now.AddMonths(now.AddMonths(-1).Day == now.Day ? -1 : -2).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             using (CloudService cloud = CloudTests.StartCloud())
             {
                 Store(path, "now", CloudTests.CouponUrl(cloud), "01/01/2000", "12/31/2099");
                 Store(path, "past", CloudTests.CouponUrl(cloud), "01/01/2000", "01/02/2000");
+                Store(path, "monthAgo", CloudTests.CouponUrl(cloud), monthAgo, monthAgo);
             }
 
             var function = new Function();
@@ -122,6 +127,31 @@ namespace FenraLor.Tests
             byte[] band = new byte[] { 0x1D, 0x76, 0x30, 0x30, 0x02, 0x00, 0x18, 0x00 }.Concat(Repeat(new byte[] { 0xFF, 0x00 }, 2))
                 .Concat(new byte[22 * 2]).Concat(new byte[] { 0x0A, 0x1D, 0x56, 0x42, 0x00 }).ToArray();
             Assert.Equal(band, Convert.FromBase64String(function.GetCouponESCPOS()));
+        }
+
+        [Fact]
+        public void SettingsFileWithBareNameIsSaved()
+        {
+            string previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = CloudTests.NewFolder();
+            try
+            {
+                File.WriteAllText("settings.xml", "<account />");
+                using (var file = new XmlSettingsFile("settings.xml"))
+                using (file.BeginElement("account"))
+                {
+                    file.SetElementValue("key", "", "value");
+                }
+                using (var file = new XmlSettingsFile("settings.xml"))
+                using (file.BeginElement("account"))
+                {
+                    Assert.Equal("value", file.GetElementText("key", ""));
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+            }
         }
 
         static byte[] Repeat(byte[] row, int count)

@@ -1425,9 +1425,9 @@ namespace FenraLor
                 using (WebClient webClient = new WebClient())
                 {
                     webClient.Headers[HttpRequestHeader.ContentType] = Resource.ContentType;
-                    string requestString = Resource.PostPrefixRetailerName + retailerName + Resource.PostSuffixPipeCls
-                                         + Resource.PostPrefixUserName + userName + Resource.PostSuffixPipeCls
-                                         + Resource.PostPrefixPassword + password + Resource.PostSuffixBrace;
+                    string requestString = Resource.PostPrefixRetailerName + System.Web.HttpUtility.JavaScriptStringEncode(retailerName) + Resource.PostSuffixPipeCls
+                                         + Resource.PostPrefixUserName + System.Web.HttpUtility.JavaScriptStringEncode(userName) + Resource.PostSuffixPipeCls
+                                         + Resource.PostPrefixPassword + System.Web.HttpUtility.JavaScriptStringEncode(password) + Resource.PostSuffixBrace;
 
                     Dictionary<Edition, string> dic = new Dictionary<Edition, string>() 
                         { {

@@ -52,7 +52,7 @@ namespace FenraLor
             {
                 try
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(savePath));
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(savePath)));
                     this.Save(this.savePath);
                 }
                 catch { }
