@@ -96,7 +96,9 @@ class CouponPrinter
                             {
                                 if (wc.ResponseHeaders["Content-Type"].ToLower().StartsWith("image/"))
                                 {
-                                    BitmapRasterizer escpos = new BitmapRasterizer(new Bitmap(st));
+                                    Bitmap image = new Bitmap(st);
+                                    BitmapRasterizer escpos = new BitmapRasterizer(image);
+                                    image.Dispose();
 
                                     message.Coupon = Convert.ToBase64String(escpos.BuildRasterCommandsA());
                                     message.CouponRaster = Convert.ToBase64String(escpos.BuildRasterPrintCommands(false));
@@ -126,9 +128,12 @@ class CouponPrinter
                             DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(List<C2DMessage>));
                             try
                             {
-                                XmlReader reader = XmlReader.Create(msgPath);
-                                List<C2DMessage> messages2 = (List<C2DMessage>)ser.ReadObject(reader);
-                                reader.Close();
+                                List<C2DMessage> messages2;
+                                using (XmlReader reader = XmlReader.Create(msgPath))
+                                {
+                                    messages2 = (List<C2DMessage>)ser.ReadObject(reader);
+                                    reader.Close();
+                                }
                                 foreach (C2DMessage m in messages2)
                                 {
                                     if (m.Id != message.Id)
@@ -151,9 +156,11 @@ class CouponPrinter
                             setting.Encoding = Encoding.UTF8;
                             setting.Indent = true;
 
-                            XmlWriter writer = XmlWriter.Create(msgPath);
-                            ser.WriteObject(writer, messages);
-                            writer.Close();
+                            using (XmlWriter writer = XmlWriter.Create(msgPath, setting))
+                            {
+                                ser.WriteObject(writer, messages);
+                                writer.Close();
+                            }
                         }
 
                         return true;
@@ -180,7 +187,9 @@ class CouponPrinter
                             byte[] data;
                             if (wc.ResponseHeaders["Content-Type"].ToLower().StartsWith("image/"))
                             {
-                                BitmapRasterizer escpos = new BitmapRasterizer(new Bitmap(st));
+                                Bitmap image = new Bitmap(st);
+                                BitmapRasterizer escpos = new BitmapRasterizer(image);
+                                image.Dispose();
                                 data = escpos.BuildRasterCommandsA();
                             }
                             else
@@ -237,10 +246,10 @@ class CouponPrinter
 
                                     GetPrinterSerialNumber(portName, lpsz, 0, out size);
 
-                                    lpsz = new char[size - 1];
+                                    lpsz = new char[size];
                                     GetPrinterSerialNumber(portName, lpsz, size, out size);
 
-                                    handle = OpenPort(new string(lpsz).ToString(), null);
+                                    handle = OpenPort(new string(lpsz).TrimEnd('\0'), null);
                                     if (handle == IntPtr.Zero)
                                     {
                                         throw new System.Exception("オープンポートに失敗しました");
@@ -267,13 +276,13 @@ class CouponPrinter
 
                                     GetPrinterSerialNumberEe(portName, lpsz, 0, out size);
 
-                                    lpsz = new char[size - 1];
+                                    lpsz = new char[size];
                                     GetPrinterSerialNumberEe(portName, lpsz, size, out size);
 
-                                    string bdName = new string(lpsz).ToString();
+                                    string bdName = new string(lpsz).TrimEnd('\0');
 
-                                    RegistryKey regkey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\BTHPORT\Parameters\Devices\" + bdName);
-                                    pName = "BT:" + regkey.GetValue("Name");
+                                    using (RegistryKey regkey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\BTHPORT\Parameters\Devices\" + bdName))
+                                        pName = "BT:" + regkey.GetValue("Name");
                                 }
                                 else if (family == PrinterFamily.Blmif)
                                 {
@@ -282,10 +291,10 @@ class CouponPrinter
 
                                     GetPrinterSerialNumberWwBt(portName, lpsz, 0, out size);
 
-                                    lpsz = new char[size - 1];
+                                    lpsz = new char[size];
                                     GetPrinterSerialNumberWwBt(portName, lpsz, size, out size);
 
-                                    string bdName = new string(lpsz).Substring(3);
+                                    string bdName = new string(lpsz).TrimEnd('\0').Substring(3);
                                     pName = "COM:" + bdName;
                                 }
                                 else if (monitor.PortName.StartsWith("USB"))
@@ -325,7 +334,7 @@ class CouponPrinter
                                         }
                                         else
                                         {
-                                            pSettings = pSettings + "parity=odd ";
+                                            pSettings = pSettings + "parity=" + new[] { "none", "odd", "even", "mark", "space" }[commConfig.DcbSettings.Parity] + " ";
                                         }
                                         pSettings = pSettings + StringResources.ld(8555);
                                     }
@@ -487,9 +496,12 @@ class CouponPrinter
         {
             using (NamedMutexLock mutex = new NamedMutexLock("FenraLor_C2D"))
             {
-                XmlReader reader = XmlReader.Create(receiveMsgPath + "\\C2DMessage.xml");
-                List<C2DMessage> messages = (List<C2DMessage>)ser.ReadObject(reader);
-                reader.Close();
+                List<C2DMessage> messages;
+                using (XmlReader reader = XmlReader.Create(receiveMsgPath + "\\C2DMessage.xml"))
+                {
+                    messages = (List<C2DMessage>)ser.ReadObject(reader);
+                    reader.Close();
+                }
 
                 messages.Sort(delegate (C2DMessage x, C2DMessage y)
                 {

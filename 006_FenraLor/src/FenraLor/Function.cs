@@ -896,6 +896,7 @@ namespace FenraLor
                         }
                     }
                 }
+                GLOBAL_ALLRECIPTS_AVAIABLE = blnAllReceiptsAvailable;
                 bReturn = true;
             }
             catch
@@ -969,11 +970,11 @@ namespace FenraLor
                 Bitmap bmp = null;
                 MemoryStream ms = new MemoryStream(buffer);
                 bmp = new Bitmap(ms);
-                ms.Close();
 
                 int pos = GetImagePosition(bmp, nPrintWidth);
                 builder.AppendUnitFeed(32);
                 builder.AppendBitmapWithAbsolutePosition(bmp, false, pos);
+                ms.Close();
                 builder.AppendUnitFeed(32);
                 var commands = builder.Commands;
                 if (bDoubleResolution == true)
@@ -1089,6 +1090,7 @@ namespace FenraLor
 
                 while (true)
                 {
+                    r.Dispose();
                     r = GenerateBitmapFromString(text);
                     if (r.Width > 400)
                     {
@@ -1125,6 +1127,7 @@ namespace FenraLor
                     startIndex = kvp.Key;
                 }
 
+                r.Dispose();
                 r = GenerateBitmapFromString(sb.ToString());
                 int pos = GetImagePosition(r, nPrintWidth);
                 builder.AppendBitmapWithAbsolutePosition(r, false, pos);
@@ -1237,6 +1240,8 @@ namespace FenraLor
                 height = (index) * Font.GetHeight(g);
                 index++;
             }
+            g.Dispose();
+            bmp.Dispose();
             return new SizeF(maxWidth, height);
         }
 
@@ -1560,7 +1565,8 @@ namespace FenraLor
                     throw new Exception(Resource.NullTypeDeviceClient);
                 }
 
-                client.CloseAsync();
+                client.CloseAsync().Wait();
+                client = null;
                 thread.Abort();
                 thread.Join();
 
@@ -1583,12 +1589,13 @@ namespace FenraLor
         //(2)（新しいハンドラで）クラウドからのメッセージを受信したときの処理
         public async void ReceiveThread()
         {
+            DeviceClient receiver = client;
             DailyLogWriter.WriteLogEntry(Resource.LocalThread, Resource.LocalThreadWait);
-            while (true)
+            while (client == receiver)
             {
                 try
                 {
-                    Message receivedMessage = await client.ReceiveAsync();
+                    Message receivedMessage = await receiver.ReceiveAsync();
                     if (receivedMessage == null)
                     {
                         continue;
@@ -1607,7 +1614,7 @@ namespace FenraLor
                         }
                         CouponPrinter.ApplyCouponMessage(c2dContent, GLOBAL_PARH);
 
-                        await client.CompleteAsync(receivedMessage);
+                        await receiver.CompleteAsync(receivedMessage);
                     }
                     catch (Exception ex)
                     {
