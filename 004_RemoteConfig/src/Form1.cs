@@ -69,7 +69,9 @@ namespace RemoteConfig
                 progress.MarqueeAnimationSpeed = 20;
                 progress.Maximum = 0;
                 // The worker gets the progress display so it can close it when the read ends,
-                // successfully or not.
+                // successfully or not. Its messages go through Invoke, which needs the window
+                // handle before the form is shown.
+                CreateHandle();
                 MivaDex.Helpers.Threading.Factory.I.New_Thread(ReloadSettings).Start(progress);
                 progress.Show();
             }
@@ -348,6 +350,13 @@ namespace RemoteConfig
                         if (timeout.ElapsedMilliseconds > 30000)
                         {
                             throw new TimeoutException();
+                        }
+
+                        // The port of an offline or empty poll is let go before the next one.
+                        if (port != null)
+                        {
+                            Factory.I.ReleasePort(port);
+                            port = null;
                         }
 
                         if (!GetPort())

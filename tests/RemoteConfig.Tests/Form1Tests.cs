@@ -5,7 +5,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Resources;
+using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace RemoteConfig.Tests
@@ -127,6 +131,31 @@ namespace RemoteConfig.Tests
             WaitFor("END");
             Assert.Equal(Error("String_PortException"), output[0]);
             Assert.Equal(2, output.Count);
+        }
+
+        [Fact]
+        public void AReadFailingAtStartShowsItsMessageAndTheWindowStillOpens()
+        {
+            // A printer that answers the firmware query and is gone before the read.
+            printer.Stop();
+            TcpListener gone = new TcpListener(IPAddress.Loopback, printer.Port);
+            gone.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient client = gone.AcceptTcpClient())
+                {
+                    gone.Stop();
+                    NetworkStream stream = client.GetStream();
+                    new StreamReader(stream).ReadLine();
+                    byte[] reply = Encoding.ASCII.GetBytes("FirmwareVersion=3.0\n\n");
+                    stream.Write(reply, 0, reply.Length);
+                }
+            });
+            Start("/p TCP:127.0.0.1 /s \"\" /t 5000");
+
+            Assert.Equal(Error("String_PortException"), WaitFor("MSG"));
+            WaitFor("STATE");
+            Close();
         }
 
         private void Start(string arguments)
