@@ -111,6 +111,8 @@ namespace SteadyLANSettingUtility
                 SteadyLANSettingPresenter SteadyLANSettingPresenter = new SteadyLANSettingPresenter(SteadyLANSettingForm);
 
                 SteadyLANSettingForm.ShowDialog();
+                // A form shown modally is not disposed when it closes.
+                SteadyLANSettingForm.Dispose();
             }
         }
 

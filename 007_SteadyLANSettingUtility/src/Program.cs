@@ -44,9 +44,10 @@ namespace SteadyLANSettingUtility
                 }
                 mutex.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message, Properties.Resources.String_MessageBoxCaption_Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -630,7 +630,12 @@ namespace SteadyLANSettingUtility
 
                     // プリンターからの返信データを読み込む
                     byte[] receivedData = ReadPort();
-                    receivedDataList.AddRange(receivedData);
+                    // Nothing read (null) leaves the list empty, and the missing header below
+                    // reports it as a port error.
+                    if (receivedData != null)
+                    {
+                        receivedDataList.AddRange(receivedData);
+                    }
 
                     // ヘッダー（コマンドのエコー）
                     List<byte> headerPattern 
@@ -922,6 +927,8 @@ namespace SteadyLANSettingUtility
                         {
                             Process.Start("PrinterUtility.exe");
                         }
+                        // The warning is shown once; the remaining values are not checked.
+                        break;
                     }
                 }
                 return result;

@@ -3,7 +3,11 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using SteadyLANSettingUtility.Properties;
@@ -90,6 +94,44 @@ namespace SteadyLANSettingUtility.Tests
                 Assert.Null(session.On(() => session.Dialog));
                 Assert.Equal(new[] { Error(Resources.ResourceManager.GetString(message)) }, session.Boxes.Shown);
                 Assert.False(Contains(session.Printer.Received, ReadRequest));
+            }
+        }
+
+        // A printer that gives its firmware information but no features reply within the 800 ms:
+        // the empty read stopped the model check on an ArgumentNullException.
+        [Fact]
+        public void LoadingReportsAPrinterThatDoesNotAnswerTheFeaturesQuery()
+        {
+            using (Session session = new Session())
+            {
+                session.Printer.Stop();
+                TcpListener silent = new TcpListener(IPAddress.Loopback, session.Printer.Port);
+                silent.Start();
+                Task.Run(() =>
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = silent.AcceptTcpClient())
+                        using (StreamReader reader = new StreamReader(client.GetStream()))
+                        {
+                            reader.ReadLine();
+                            byte[] reply = Encoding.ASCII.GetBytes("ModelName=mC-Print3\nFirmwareVersion=3.0\n\n");
+                            client.GetStream().Write(reply, 0, reply.Length);
+                            reader.ReadToEnd();
+                        }
+                    }
+                });
+                try
+                {
+                    session.OpenDialog();
+
+                    Assert.Null(session.On(() => session.Dialog));
+                    Assert.Equal(new[] { Error(Resources.String_PortException) }, session.Boxes.Shown);
+                }
+                finally
+                {
+                    silent.Stop();
+                }
             }
         }
 
