@@ -104,7 +104,7 @@ namespace RemoteConfig
                     {
                         // Any parsable version at or below 2.2 rejects the printer. Entries that
                         // don't parse are ignored, so a dictionary with no numeric values passes.
-                        if (Single.Parse(firmware, CultureInfo.InvariantCulture) <= 2.200000f)
+                        if (Single.Parse(firmware, CultureInfo.InvariantCulture) <= 2.2f)
                         {
                             supportVersion = false;
                         }
