@@ -295,9 +295,7 @@ namespace RemoteConfig
 
         private void StoreSettings(object parameter)
         {
-            // This local shadows the int field of the same name. GetPort still uses the field's
-            // connection timeout.
-            Stopwatch timeout = new Stopwatch();
+            Stopwatch stopwatch = new Stopwatch();
 
             IProgressDisplay progress = (IProgressDisplay)parameter;
 
@@ -338,7 +336,7 @@ namespace RemoteConfig
                     port = null;
                 }
 
-                timeout.Start();
+                stopwatch.Start();
                 while (true)
                 {
                     // Waits 5 s before every poll. The 30000 ms check runs after the sleep, so
@@ -347,7 +345,7 @@ namespace RemoteConfig
                     StarPrinterStatus status = null;
                     try
                     {
-                        if (timeout.ElapsedMilliseconds > 30000)
+                        if (stopwatch.ElapsedMilliseconds > 30000)
                         {
                             throw new TimeoutException();
                         }
