@@ -207,7 +207,7 @@ namespace SteadyLANSettingUtility
 
 
                 // プリンターへ送信
-                if ((ulong)(this.WritePort(commands)) != (ulong)(commands.Length))
+                if (this.WritePort(commands) != commands.Length)
                 {
                     throw new Exception(Resources.String_PrinterDataSend_Failed);
                 }
@@ -373,7 +373,7 @@ namespace SteadyLANSettingUtility
                 };
 
                 // プリンターへ送信
-                if ((ulong)(this.WritePort(commands)) != (ulong)(commands.Length))
+                if (this.WritePort(commands) != commands.Length)
                 {
                     throw new Exception(Resources.String_PrinterDataSend_Failed);
                 }
@@ -912,8 +912,8 @@ namespace SteadyLANSettingUtility
                     if (!result)
                     {
                         // メッセージの表示
-                        object mainWindowHandle = Process.GetCurrentProcess().MainWindowHandle;
-                        owner = Control.FromHandle((IntPtr)mainWindowHandle);
+                        IntPtr mainWindowHandle = Process.GetCurrentProcess().MainWindowHandle;
+                        owner = Control.FromHandle(mainWindowHandle);
                         DialogResult answer = this.msgBoxProvider.Show(
                             owner,
                             Resources.String_FirmwareDependency_Warning1,
