@@ -48,8 +48,6 @@ namespace SteadyLANSettingUtility {
 
         public void AddDiscoverdPrinter(MivaDex.StarIO.PortInfo printer, string modelName)
         {
-            string myModelName = modelName;
-
             string myDisplayItem = "";
             if (!printer.MacAddress.Equals(""))
             {
@@ -64,7 +62,7 @@ namespace SteadyLANSettingUtility {
                 myDisplayItem = printer.PortName;
             }
             System.Windows.Forms.ListViewItem item = this.listView_DiscoveredPrinters.Items.Add(myDisplayItem);
-            item.SubItems.Add(myModelName);
+            item.SubItems.Add(modelName);
 
             if (modelName.Equals("Star MCP30") || modelName.Equals("Unknown"))
             {

@@ -878,8 +878,7 @@ namespace SteadyLANSettingUtility
                 }
 
                 // ファームウェア情報の取得
-                Dictionary<string, string> printerStatus = new Dictionary<string, string>();
-                printerStatus = GetFirmwareVersion();
+                Dictionary<string, string> printerStatus = GetFirmwareVersion();
 
                 // ファームウェアのバージョン番号チェック
                 int index = 0;
