@@ -31,7 +31,7 @@ namespace SteadyLANSettingUtility {
             this.modelName = _modelName;
         }
 
-        #region IMainForm
+        #region ISteadyLANSettingForm
         void ISteadyLANSettingForm.SubscribeStoreSettingButtonClickedEvent(StoreSettingButtonClickedEventHandler handler) {
             this.StoreSettingButtonEvent += handler;
         }

@@ -310,9 +310,8 @@ namespace SteadyLANSettingUtility
         /// <param name="parameter"></param>
         private void ReloadSettings(object parameter)
         {
-            // This counts empty reads, not write attempts. It is never reset once data starts
-            // arriving.
-            int writeRetryCounts = 0;
+            // Counts the empty reads; it is never reset once data starts arriving.
+            int emptyReadCount = 0;
             List<byte> receivedDataList = new List<byte>();
             Stopwatch stopWatch = new Stopwatch();
 
@@ -392,10 +391,10 @@ namespace SteadyLANSettingUtility
 
                     // 返信データがなかったら、リトライ回数のインクリメントして、リトライチェック
                     if (receivedData == null){
-                        writeRetryCounts++;
+                        emptyReadCount++;
 
                         // リトライ回数のチェック
-                        if (writeRetryCounts >= 3)
+                        if (emptyReadCount >= 3)
                             throw new TimeoutException();
                         else
                             continue;
@@ -613,7 +612,7 @@ namespace SteadyLANSettingUtility
                 }
 
                 // ファームウェア情報の取得
-                string modelName = GetFirmwareVersion()["ModelName"];
+                string modelName = GetFirmwareInformation()["ModelName"];
 
                 // 対応しているプリンター名かチェック
                 if (modelName.Equals("mC-Print2") || modelName.Equals("mC-Print3"))
@@ -658,18 +657,18 @@ namespace SteadyLANSettingUtility
                     receivedDataList = receivedDataList.GetRange(headerPatternPos + 2 + headerPattern.Count, fotterPatternPos - headerPatternPos - headerPattern.Count - 2);
 
                     // カンマ区切りでの機能文字列を配列に格納
-                    List<string> ret = new List<string>(System.Text.Encoding.ASCII.GetString(receivedDataList.ToArray()).Split(','));
+                    List<string> features = new List<string>(System.Text.Encoding.ASCII.GetString(receivedDataList.ToArray()).Split(','));
 
                     if (modelName.Equals("mC-Print2"))
                     {
                         // List.Contains matches whole elements, so "BT" and "BT-I" are distinct
                         // features here. The USB-C check is made before USB-A, so a reply listing
                         // both is classified as an MCP31C variant.
-                        if(ret.Contains("USB-A"))
+                        if(features.Contains("USB-A"))
                         {
                             return ModelName.MCP21LB;
                         }
-                        else if(ret.Contains("BT-I"))
+                        else if(features.Contains("BT-I"))
                         {
                             return ModelName.MCP20B;
                         }
@@ -681,17 +680,17 @@ namespace SteadyLANSettingUtility
                     }
                     else if (modelName.Equals("mC-Print3"))
                     {
-                        if (ret.Contains("USB-C"))
+                        if (features.Contains("USB-C"))
                         {
-                            if(ret.Contains("BT"))
+                            if(features.Contains("BT"))
                             {
                                 return ModelName.MCP31CB;
                             }
                             return ModelName.MCP31C;
                         }
-                        else if (ret.Contains("USB-A"))
+                        else if (features.Contains("USB-A"))
                         {
-                            if (ret.Contains("BT-I"))
+                            if (features.Contains("BT-I"))
                             {
                                 return ModelName.MCP31LB;
                             }
@@ -878,11 +877,11 @@ namespace SteadyLANSettingUtility
                 }
 
                 // ファームウェア情報の取得
-                Dictionary<string, string> printerStatus = GetFirmwareVersion();
+                Dictionary<string, string> firmwareInformation = GetFirmwareInformation();
 
                 // ファームウェアのバージョン番号チェック
                 int index = 0;
-                foreach(string value in printerStatus.Values){
+                foreach(string value in firmwareInformation.Values){
                     index++;
 
                     try{
@@ -897,7 +896,7 @@ namespace SteadyLANSettingUtility
                     }catch(Exception){
                         // Values that fail to parse are skipped silently. A warning appears only
                         // when the last value in the dictionary is the one that fails.
-                        if(index == printerStatus.Values.Count)
+                        if(index == firmwareInformation.Values.Count)
                         {
                             this.msgBoxProvider.Show(
                                 owner,
@@ -955,7 +954,7 @@ namespace SteadyLANSettingUtility
         /// プリンタのファームウェア情報を取得する
         /// </summary>
         /// <returns>ファームウェア情報</returns>
-        private Dictionary<string, string> GetFirmwareVersion()
+        private Dictionary<string, string> GetFirmwareInformation()
         {
             if (port == null)
             {
