@@ -143,11 +143,11 @@ namespace SteadyLANSettingUtility
                 if (modelName.Equals("Star MCP30") || modelName.Equals("Unknown"))
                 {
                     view.ListView_FocusedItem.Focused = false;
-                    view.SteadyLANSettingButton_Enabled = (false);
+                    view.SteadyLANSettingButton_Enabled = false;
                 }
                 else
                 {
-                    view.SteadyLANSettingButton_Enabled = (true);
+                    view.SteadyLANSettingButton_Enabled = true;
                 }
             }
         }
