@@ -63,8 +63,7 @@ namespace SteadyLANSettingUtility.Tests
             }
         }
 
-        // The model is told by the last feature of the reply: read with the footer, it matched
-        // nothing and the printer was refused as an unsupported MCP30.
+        // The model is told by the last feature of the reply.
         [Fact]
         public void LoadingChecksFirmwareIdentifiesTheModelAndShowsTheStoredValue()
         {
@@ -97,8 +96,8 @@ namespace SteadyLANSettingUtility.Tests
             }
         }
 
-        // A printer that gives its firmware information but no features reply within the 800 ms:
-        // the empty read stopped the model check on an ArgumentNullException.
+        // A printer that gives its firmware information but no features reply within the 800 ms
+        // is reported as a port error.
         [Fact]
         public void LoadingReportsAPrinterThatDoesNotAnswerTheFeaturesQuery()
         {
@@ -216,8 +215,8 @@ namespace SteadyLANSettingUtility.Tests
             }
         }
 
-        // Without a language in the registry the resource culture is unset: reading its name
-        // failed and the link never opened.
+        // Without a language in the registry the resource culture is unset: the link follows the
+        // UI culture.
         [Fact]
         public void ManualLinkOpensTheEnglishManualWithoutALanguageSetting()
         {
