@@ -132,7 +132,7 @@ namespace BackupUtility
                         {
                             // Returned only when the user declines the overwrite, before any file
                             // is touched.
-                            return 7;
+                            return (int)ErrorLevel.Error.ERROR_REPLACE_CANCEL;
                         }
                     }
                 }
@@ -232,7 +232,7 @@ namespace BackupUtility
 
                     }
 
-                    return 0;
+                    return (int)ErrorLevel.Error.ERROR_SUCCESS;
 
                 }
                 else
@@ -247,7 +247,7 @@ namespace BackupUtility
                         
                     }
                     
-                    return 5;
+                    return (int)ErrorLevel.Error.ERROR_FILE_CANNOT_BE_CREATED;
                 }
             }
             catch (Exception exc)
@@ -257,7 +257,7 @@ namespace BackupUtility
                 MessageBox.Show(exc.Message, "Result");
             }
 
-            return 5;
+            return (int)ErrorLevel.Error.ERROR_FILE_CANNOT_BE_CREATED;
         }
         /// <summary>
         /// BackupUtilityから受け取ったパラメータでプリンタのバックアップを読み込んで復元します。
@@ -283,7 +283,7 @@ namespace BackupUtility
                         MessageBoxButtons.OK, MessageBoxIcon.None);                        
                     }
                     // Returned when either backup file is missing, before anything is restored.
-                    return 1;
+                    return (int)ErrorLevel.Error.ERROR_FILE_NOT_FOUND;
                 }
 
                 //プリンタ設定の復元
@@ -320,7 +320,7 @@ namespace BackupUtility
                 // The restore did not finish: the backup could not be restored.
                 return 1;
             }
-            return 0;
+            return (int)ErrorLevel.Error.ERROR_SUCCESS;
         }
     }
 }
