@@ -184,9 +184,6 @@ namespace BackupUtility
                 {
                     //500ms待つ
                     Thread.Sleep(500);
-                    //ファイルの保存場所です
-                    //フルパス
-                    string newFileNamePath = Util.CreateQuotedString(regFileNamePath);
 
                     // printerName goes into the key path as is, quotes included, unlike the
                     // printui command lines.
@@ -298,8 +295,6 @@ namespace BackupUtility
 
 
                 //レジストリ設定の復元
-                //ファイルの保存場所です
-                newFileNamePath = Util.CreateQuotedString(regFileNamePath);
 
                 bool ZoomDriverBase
                     = Util.IsZoomDriverBase(printerName);
