@@ -152,8 +152,7 @@ namespace BackupUtility
                     // strips any quotes inside it.
                     string cmdLine = "/c rundll32 printui.dll,PrintUIEntry /Ss"
                                         + " /n \"" + RemoveQuotes(printerName) + "\"" + " /a " + newFileNameFullpath;
-                    var cmd = new CmdProcess();
-                    cmd.RunProcess(cmdLine, true);
+                    new CmdProcess().RunProcess(cmdLine, true);
 
                     //バックアップファイルが生成できたら抜ける
                     if (Util.IsExsitFile(psFileNamePath))
@@ -288,17 +287,14 @@ namespace BackupUtility
                 string newFileNamePath = Util.CreateQuotedString(psFileNamePath);
                 string cmdLinePs = "/c rundll32 printui.dll,PrintUIEntry /Sr"
                                     + " /n \"" + RemoveQuotes(printerName) + "\"" + " /a " + newFileNamePath + " u g d r";
-                var cmdPs = new CmdProcess();
-                cmdPs.RunProcess(cmdLinePs, true);
+                new CmdProcess().RunProcess(cmdLinePs, true);
 
 
 
 
                 //レジストリ設定の復元
 
-                bool ZoomDriverBase
-                    = Util.IsZoomDriverBase(printerName);
-                Util.ImportRegistry(regFileNamePath, printerName, ZoomDriverBase);
+                Util.ImportRegistry(regFileNamePath, printerName, Util.IsZoomDriverBase(printerName));
 
                 //プリンタードライバからの呼び出しでなければ、リストア完了後に以下のメッセージBOXを出す。
                 if (usePrinterDriver)

@@ -53,10 +53,8 @@ namespace BackupUtility
         private void ShowInfoDialog(DialogResult dialogResult)
         {
             //前回最後に押したボタンがYESで、DontShowMeDialogAgain=FalseのJsonファイルを返す
-            DontShowMeDialogClass jsonDDA = Util.GetDontShowMeDialogAgainJsonFile(printerName);
-
             //falseなら、出さない。
-            if (jsonDDA.DontShoeMeBackupDialogAgain == false)
+            if (Util.GetDontShowMeDialogAgainJsonFile(printerName).DontShoeMeBackupDialogAgain == false)
             {
                 return;
             }
@@ -91,8 +89,7 @@ namespace BackupUtility
                     }
                 }
 
-                string infomessage = Resources.Information_String;
-                infoMsgBox.Show(infomessage2, infomessage,
+                infoMsgBox.Show(infomessage2, Resources.Information_String,
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
 
