@@ -132,7 +132,7 @@ namespace BackupUtility
                         {
                             // Returned only when the user declines the overwrite, before any file
                             // is touched.
-                            return 7;
+                            return (int)ErrorLevel.Error.ERROR_REPLACE_CANCEL;
                         }
                     }
                 }
@@ -152,8 +152,7 @@ namespace BackupUtility
                     // strips any quotes inside it.
                     string cmdLine = "/c rundll32 printui.dll,PrintUIEntry /Ss"
                                         + " /n \"" + RemoveQuotes(printerName) + "\"" + " /a " + newFileNameFullpath;
-                    var cmd = new CmdProcess();
-                    cmd.RunProcess(cmdLine, true);
+                    new CmdProcess().RunProcess(cmdLine, true);
 
                     //バックアップファイルが生成できたら抜ける
                     if (Util.IsExsitFile(psFileNamePath))
@@ -184,9 +183,6 @@ namespace BackupUtility
                 {
                     //500ms待つ
                     Thread.Sleep(500);
-                    //ファイルの保存場所です
-                    //フルパス
-                    string newFileNamePath = Util.CreateQuotedString(regFileNamePath);
 
                     // printerName goes into the key path as is, quotes included, unlike the
                     // printui command lines.
@@ -232,7 +228,7 @@ namespace BackupUtility
 
                     }
 
-                    return 0;
+                    return (int)ErrorLevel.Error.ERROR_SUCCESS;
 
                 }
                 else
@@ -247,7 +243,7 @@ namespace BackupUtility
                         
                     }
                     
-                    return 5;
+                    return (int)ErrorLevel.Error.ERROR_FILE_CANNOT_BE_CREATED;
                 }
             }
             catch (Exception exc)
@@ -257,7 +253,7 @@ namespace BackupUtility
                 MessageBox.Show(exc.Message, "Result");
             }
 
-            return 5;
+            return (int)ErrorLevel.Error.ERROR_FILE_CANNOT_BE_CREATED;
         }
         /// <summary>
         /// BackupUtilityから受け取ったパラメータでプリンタのバックアップを読み込んで復元します。
@@ -283,7 +279,7 @@ namespace BackupUtility
                         MessageBoxButtons.OK, MessageBoxIcon.None);                        
                     }
                     // Returned when either backup file is missing, before anything is restored.
-                    return 1;
+                    return (int)ErrorLevel.Error.ERROR_FILE_NOT_FOUND;
                 }
 
                 //プリンタ設定の復元
@@ -291,19 +287,14 @@ namespace BackupUtility
                 string newFileNamePath = Util.CreateQuotedString(psFileNamePath);
                 string cmdLinePs = "/c rundll32 printui.dll,PrintUIEntry /Sr"
                                     + " /n \"" + RemoveQuotes(printerName) + "\"" + " /a " + newFileNamePath + " u g d r";
-                var cmdPs = new CmdProcess();
-                cmdPs.RunProcess(cmdLinePs, true);
+                new CmdProcess().RunProcess(cmdLinePs, true);
 
 
 
 
                 //レジストリ設定の復元
-                //ファイルの保存場所です
-                newFileNamePath = Util.CreateQuotedString(regFileNamePath);
 
-                bool ZoomDriverBase
-                    = Util.IsZoomDriverBase(printerName);
-                Util.ImportRegistry(regFileNamePath, printerName, ZoomDriverBase);
+                Util.ImportRegistry(regFileNamePath, printerName, Util.IsZoomDriverBase(printerName));
 
                 //プリンタードライバからの呼び出しでなければ、リストア完了後に以下のメッセージBOXを出す。
                 if (usePrinterDriver)
@@ -320,7 +311,7 @@ namespace BackupUtility
                 // The restore did not finish: the backup could not be restored.
                 return 1;
             }
-            return 0;
+            return (int)ErrorLevel.Error.ERROR_SUCCESS;
         }
     }
 }
