@@ -9,13 +9,13 @@ namespace MivaDex.Helpers.MsgBox
     }
 
     /// <summary>
-    /// Shows message boxes; the three overloads differ only in which parent argument, if any, comes
+    /// Shows message boxes; the three overloads differ only in which owner or location, if any, comes
     /// first.
     /// </summary>
     public interface IMsgBoxProvider
     {
         DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
         DialogResult Show(IWin32Window parentWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
-        DialogResult Show(Point parentWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
+        DialogResult Show(Point location, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon);
     }
 }

@@ -391,13 +391,13 @@ namespace MivaDex.Helpers.MsgBox
         }
 
         //着地地点を確定
-        System.Windows.Forms.DialogResult IMsgBoxProvider.Show(System.Drawing.Point centerlocation, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        System.Windows.Forms.DialogResult IMsgBoxProvider.Show(System.Drawing.Point location, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             using (MsgBox msgBox = new MsgBox(text, caption, buttons, icon))
             {
                 // The box is placed at the location before it is shown, then waits for the answer.
                 msgBox.StartPosition = FormStartPosition.Manual;
-                msgBox.Location = centerlocation;
+                msgBox.Location = location;
                 msgBox.ShowDialog();
                 return msgBox.DialogResult;
             }

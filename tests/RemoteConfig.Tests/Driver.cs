@@ -91,7 +91,7 @@ namespace RemoteConfig.Tests
                 return Show(text, caption, buttons, icon);
             }
 
-            public DialogResult Show(Point parentWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+            public DialogResult Show(Point location, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
             {
                 return Show(text, caption, buttons, icon);
             }
