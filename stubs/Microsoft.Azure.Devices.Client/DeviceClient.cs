@@ -1,5 +1,5 @@
 // Stand-in for the cloud IoT device client library (the package is not served here), with only
-// the members 006_FenraLor calls. It takes cloud-to-device messages from the cloud-service
+// the members FenraLor calls. It takes cloud-to-device messages from the cloud-service
 // stand-in (stubs/CloudStandIn) over HTTP instead of AMQP: the host name is that stand-in's
 // host:port. ReceiveAsync waits for a message (null when none came within the stand-in's wait),
 // CompleteAsync tells the stand-in the message was handled, CloseAsync ends receiving: the
