@@ -81,8 +81,7 @@ internal class BitmapRasterizer
                 {
                     // imageArrayPtr and imageMonoArrayPtr step together, so both index the same
                     // pixel in the row-major buffers.
-                    byte l = monochromeImageArray[imageArrayPtr];
-                    gray2[imageMonoArrayPtr] += 255 - l;
+                    gray2[imageMonoArrayPtr] += 255 - monochromeImageArray[imageArrayPtr];
 
                     // Accumulated darkness of 127 or less stays white. Otherwise the pixel turns
                     // black and 255 is subtracted, leaving the residual error to spread onward.
@@ -189,9 +188,7 @@ internal class BitmapRasterizer
 
             if (dataCopyHeight != 24)
             {
-                IEnumerable<byte> enumerateData
-                    = Enumerable.Repeat((byte)0, width8 * (24 - dataCopyHeight)).ToArray();
-                dataArray.AddRange(enumerateData);
+                dataArray.AddRange(Enumerable.Repeat((byte)0, width8 * (24 - dataCopyHeight)).ToArray());
             }
 
             // Sent after each 24-row band, so the band's data comes before this sequence.
@@ -273,9 +270,7 @@ internal class BitmapRasterizer
 
             if (dataCopyHeight != 24)
             {
-                IEnumerable<byte> enumerateData
-                     = Enumerable.Repeat((byte)0, width8 * (24 - dataCopyHeight)).ToArray();
-                dataArray.AddRange(enumerateData);
+                dataArray.AddRange(Enumerable.Repeat((byte)0, width8 * (24 - dataCopyHeight)).ToArray());
             }
 
             imageHeight -= dataCopyHeight;

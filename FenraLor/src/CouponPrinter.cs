@@ -398,7 +398,7 @@ class CouponPrinter
                                 {
                                     try
                                     {
-                                        int releaseResult = ReleasePort(handle);
+                                        ReleasePort(handle);
                                     }
                                     catch
                                     {

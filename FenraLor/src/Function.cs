@@ -980,8 +980,7 @@ namespace FenraLor
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
                 commands = builder.Commands;
 
@@ -1008,8 +1007,7 @@ namespace FenraLor
                     if (bDoubleResolution == true)
                     {
                         builder.Clear();
-                        byte[] outbtyes = AdjustResolution(commands);
-                        builder.AppendRaw(outbtyes);
+                        builder.AppendRaw(AdjustResolution(commands));
                     }
                 }
                 return Convert.ToBase64String(builder.Commands);
@@ -1062,8 +1060,7 @@ namespace FenraLor
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
                 commands = builder.Commands;
 
@@ -1135,8 +1132,7 @@ namespace FenraLor
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
 
                 return Convert.ToBase64String(builder.Commands);
@@ -1164,8 +1160,7 @@ namespace FenraLor
                     if (bDoubleResolution == true)
                     {
                         builder.Clear();
-                        byte[] outbtyes = AdjustResolution(commands);
-                        builder.AppendRaw(outbtyes);
+                        builder.AppendRaw(AdjustResolution(commands));
                     }
                 }
 
