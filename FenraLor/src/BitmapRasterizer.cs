@@ -55,7 +55,7 @@ internal class BitmapRasterizer
                     // Weighted luma in percent: for example R=200, G=100, B=50 gives
                     // (6000+5900+550)/100 = 124. The weights sum to 100, so the result stays
                     // within 0..255 and the clamps below never fire.
-                    int imageBitmapGray = (int)((imageBitmapRed * 30 + imageBitmapGreen * 59 + imageBitmapBlue * 11) / 100);
+                    int imageBitmapGray = (imageBitmapRed * 30 + imageBitmapGreen * 59 + imageBitmapBlue * 11) / 100;
                     if (imageBitmapGray > 255)
                     {
                         imageBitmapGray = 255;

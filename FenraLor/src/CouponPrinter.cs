@@ -208,7 +208,7 @@ class CouponPrinter
                                 {
                                     using (common.BeginElement(@"Device Parameters"))
                                     {
-                                        portName = (string)common.GetElementText("PortName", "mPOPES200-001");
+                                        portName = common.GetElementText("PortName", "mPOPES200-001");
                                     }
                                 }
                             }

@@ -25,7 +25,7 @@ namespace FenraLor
             // byte-wise FNV-1a. An empty string returns the offset basis 2166136261.
             for (int i = 0; i < text.Length; ++i)
             {
-                hash = unchecked((unchecked((uint)text[i]) ^ hash) * Prime);
+                hash = unchecked((text[i] ^ hash) * Prime);
             }
             return hash;
         }

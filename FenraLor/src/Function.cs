@@ -765,7 +765,7 @@ namespace FenraLor
                             GLOBAL_QRCODE_SIZE = (int)Convert.ToUInt32(file.GetElementText("qrCodeSize", "0"));
                             GLOBAL_MICRORECEIPT_TYPE = (int)Convert.ToUInt32(file.GetElementText("microreceiptType", "0"));
                             GLOBAL_PRINT_WIDTH = (int)Convert.ToUInt32(file.GetElementText("printWidth", "0"));
-                            GLOBAL_CHARACTERCODE = (CharacterCode)(int)Convert.ToUInt32(file.GetElementText("characterCode", "0"));
+                            GLOBAL_CHARACTERCODE = (CharacterCode)Convert.ToUInt32(file.GetElementText("characterCode", "0"));
 
                             GLOBAL_ALLRECIPTS_AVAIABLE = Convert.ToBoolean(file.GetElementText("allReceiptsAvailable", "False"));
                         }
