@@ -37,10 +37,10 @@ class CouponPrinter
     private static extern uint GetPrinterSerialNumber(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImportAttribute("TSP100ELMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "GetPrinterSerialNumberW")]
-    private static extern uint GetPrinterSerialNumberEe(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
+    private static extern uint GetPrinterSerialNumberElmif(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImportAttribute("TSP100BLMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "GetPrinterSerialNumberW")]
-    private static extern uint GetPrinterSerialNumberWwBt(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
+    private static extern uint GetPrinterSerialNumberBlmif(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImport("TSP100LMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "OpenPort")]
     static extern IntPtr OpenPort(String pPortName, String pPortSettings);
@@ -274,10 +274,10 @@ class CouponPrinter
                                     char[] lpsz = null;
                                     UInt32 size = 0;
 
-                                    GetPrinterSerialNumberEe(portName, lpsz, 0, out size);
+                                    GetPrinterSerialNumberElmif(portName, lpsz, 0, out size);
 
                                     lpsz = new char[size];
-                                    GetPrinterSerialNumberEe(portName, lpsz, size, out size);
+                                    GetPrinterSerialNumberElmif(portName, lpsz, size, out size);
 
                                     string bdName = new string(lpsz).TrimEnd('\0');
 
@@ -289,10 +289,10 @@ class CouponPrinter
                                     char[] lpsz = null;
                                     UInt32 size = 0;
 
-                                    GetPrinterSerialNumberWwBt(portName, lpsz, 0, out size);
+                                    GetPrinterSerialNumberBlmif(portName, lpsz, 0, out size);
 
                                     lpsz = new char[size];
-                                    GetPrinterSerialNumberWwBt(portName, lpsz, size, out size);
+                                    GetPrinterSerialNumberBlmif(portName, lpsz, size, out size);
 
                                     string bdName = new string(lpsz).TrimEnd('\0').Substring(3);
                                     pName = "COM:" + bdName;
