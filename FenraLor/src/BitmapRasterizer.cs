@@ -70,7 +70,7 @@ internal class BitmapRasterizer
             }
             // Error accumulator, one int per pixel. It holds darkness (255 - gray) plus the error
             // carried in from neighbours, and it can go negative.
-            int[] gray2 = Enumerable.Repeat(0, this.height * this.width).ToArray();
+            int[] darkness = Enumerable.Repeat(0, this.height * this.width).ToArray();
             imageArrayPtr = 0;
             imageMonoArrayPtr = 0;
 
@@ -81,17 +81,17 @@ internal class BitmapRasterizer
                 {
                     // imageArrayPtr and imageMonoArrayPtr step together, so both index the same
                     // pixel in the row-major buffers.
-                    gray2[imageMonoArrayPtr] += 255 - monochromeImageArray[imageArrayPtr];
+                    darkness[imageMonoArrayPtr] += 255 - monochromeImageArray[imageArrayPtr];
 
                     // Accumulated darkness of 127 or less stays white. Otherwise the pixel turns
                     // black and 255 is subtracted, leaving the residual error to spread onward.
-                    if (gray2[imageMonoArrayPtr] <= 127)
+                    if (darkness[imageMonoArrayPtr] <= 127)
                     {
                         monochromeImageArray[imageArrayPtr] = 255;
                     }
                     else
                     {
-                        gray2[imageMonoArrayPtr] -= 255;
+                        darkness[imageMonoArrayPtr] -= 255;
                         monochromeImageArray[imageArrayPtr] = 0;
                     }
 
@@ -100,18 +100,18 @@ internal class BitmapRasterizer
                         // Floyd–Steinberg weights 7/16 right, 5/16 below, 3/16 below-left, 1/16
                         // below-right. Integer division truncates toward zero, so small errors
                         // (under 16 for the 1/16 share) are dropped.
-                        gray2[imageMonoArrayPtr + 1] += ((gray2[imageMonoArrayPtr] * 7) / 16);
+                        darkness[imageMonoArrayPtr + 1] += ((darkness[imageMonoArrayPtr] * 7) / 16);
                     }
                     if (imageBitmapRow < (this.height - 1))
                     {
-                        gray2[imageMonoArrayPtr + this.width] += ((gray2[imageMonoArrayPtr] * 5) / 16);
+                        darkness[imageMonoArrayPtr + this.width] += ((darkness[imageMonoArrayPtr] * 5) / 16);
                         if (imageBitmapColumn > 0)
                         {
-                            gray2[imageMonoArrayPtr + this.width - 1] += ((gray2[imageMonoArrayPtr] * 3) / 16);
+                            darkness[imageMonoArrayPtr + this.width - 1] += ((darkness[imageMonoArrayPtr] * 3) / 16);
                         }
                         if (imageBitmapColumn < (this.width - 1))
                         {
-                            gray2[imageMonoArrayPtr + this.width + 1] += ((gray2[imageMonoArrayPtr] * 1) / 16);
+                            darkness[imageMonoArrayPtr + this.width + 1] += ((darkness[imageMonoArrayPtr] * 1) / 16);
                         }
                     }
 

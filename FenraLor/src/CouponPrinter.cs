@@ -128,20 +128,20 @@ class CouponPrinter
                             DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(List<C2DMessage>));
                             try
                             {
-                                List<C2DMessage> messages2;
+                                List<C2DMessage> storedMessages;
                                 using (XmlReader reader = XmlReader.Create(msgPath))
                                 {
-                                    messages2 = (List<C2DMessage>)ser.ReadObject(reader);
+                                    storedMessages = (List<C2DMessage>)ser.ReadObject(reader);
                                     reader.Close();
                                 }
-                                foreach (C2DMessage m in messages2)
+                                foreach (C2DMessage m in storedMessages)
                                 {
                                     if (m.Id != message.Id)
                                     {
                                         messages.Add(m);
                                     }
                                 }
-                                messages2.Clear();
+                                storedMessages.Clear();
                             }
                             catch (System.IO.FileNotFoundException)
                             {
@@ -357,18 +357,18 @@ class CouponPrinter
                                     }
 
                                     uint pos = 0;
-                                    uint size1 = (uint)data.Length;
+                                    uint remaining = (uint)data.Length;
                                     int startTime = System.Environment.TickCount;
 
-                                    while (size1 > 0)
+                                    while (remaining > 0)
                                     {
                                         uint written = 0;
 
-                                        written = printObj.WriteData(data, pos, size1);
+                                        written = printObj.WriteData(data, pos, remaining);
 
                                         pos += written;
 
-                                        size1 -= written;
+                                        remaining -= written;
 
                                         if (written == 0)
                                         {
@@ -775,9 +775,9 @@ class CouponPrinter
         public string Parameters;
         public IntPtr SecurityDescriptor;
         public uint Attributes;
-        public uint Priority2;
+        public uint Priority;
         public uint DefaultPriority;
-        public uint StartTime2;
+        public uint StartTime;
         public uint UntilTime;
         public uint Status;
         public uint JobCount;

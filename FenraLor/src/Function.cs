@@ -1080,16 +1080,16 @@ namespace FenraLor
                 string text = GLOBAL_RETAILER_NAME;
                 int length = GLOBAL_RETAILER_NAME.Length;
 
-                Bitmap r = GenerateBitmapFromString(text);
+                Bitmap bitmap = GenerateBitmapFromString(text);
                 Dictionary<int, int> dict = new Dictionary<int, int>();
                 int index = 0;
                 int endIndex = 0;
 
                 while (true)
                 {
-                    r.Dispose();
-                    r = GenerateBitmapFromString(text);
-                    if (r.Width > 400)
+                    bitmap.Dispose();
+                    bitmap = GenerateBitmapFromString(text);
+                    if (bitmap.Width > 400)
                     {
                         length--;
                         text = GLOBAL_RETAILER_NAME.Substring(index, length);
@@ -1124,10 +1124,10 @@ namespace FenraLor
                     startIndex = kvp.Key;
                 }
 
-                r.Dispose();
-                r = GenerateBitmapFromString(sb.ToString());
-                int pos = GetImagePosition(r, nPrintWidth);
-                builder.AppendBitmapWithAbsolutePosition(r, false, pos);
+                bitmap.Dispose();
+                bitmap = GenerateBitmapFromString(sb.ToString());
+                int pos = GetImagePosition(bitmap, nPrintWidth);
+                builder.AppendBitmapWithAbsolutePosition(bitmap, false, pos);
                 var commands = builder.Commands;
                 if (bDoubleResolution == true)
                 {
