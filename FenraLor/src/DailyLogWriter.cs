@@ -7,7 +7,7 @@ using System.Linq;
 /// throw into the caller.
 /// </summary>
 static class DailyLogWriter {
-    public static void WriteLogEntry(string portName, string logContents) {
+    public static void WriteLogEntry(string label, string logContents) {
         try {
             // Set log file folder path
             String directoryPath = Environment.GetEnvironmentVariable(StringResources.ld(8721))
@@ -68,7 +68,7 @@ static class DailyLogWriter {
 
             } catch { }
             using (StreamWriter sw = new StreamWriter(filePath, true)) {
-                sw.WriteLine(string.Format(StringResources.ld(8777), LogPeriod) + portName
+                sw.WriteLine(string.Format(StringResources.ld(8777), LogPeriod) + label
                              + StringResources.ld(8815) + logContents + StringResources.ld(8810));
             }
         } catch {}
