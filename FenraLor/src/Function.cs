@@ -765,7 +765,7 @@ namespace FenraLor
                             GLOBAL_QRCODE_SIZE = (int)Convert.ToUInt32(file.GetElementText("qrCodeSize", "0"));
                             GLOBAL_MICRORECEIPT_TYPE = (int)Convert.ToUInt32(file.GetElementText("microreceiptType", "0"));
                             GLOBAL_PRINT_WIDTH = (int)Convert.ToUInt32(file.GetElementText("printWidth", "0"));
-                            GLOBAL_CHARACTERCODE = (CharacterCode)(int)Convert.ToUInt32(file.GetElementText("characterCode", "0"));
+                            GLOBAL_CHARACTERCODE = (CharacterCode)Convert.ToUInt32(file.GetElementText("characterCode", "0"));
 
                             GLOBAL_ALLRECIPTS_AVAIABLE = Convert.ToBoolean(file.GetElementText("allReceiptsAvailable", "False"));
                         }
@@ -980,8 +980,7 @@ namespace FenraLor
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
                 commands = builder.Commands;
 
@@ -1008,8 +1007,7 @@ namespace FenraLor
                     if (bDoubleResolution == true)
                     {
                         builder.Clear();
-                        byte[] outbtyes = AdjustResolution(commands);
-                        builder.AppendRaw(outbtyes);
+                        builder.AppendRaw(AdjustResolution(commands));
                     }
                 }
                 return Convert.ToBase64String(builder.Commands);
@@ -1062,8 +1060,7 @@ namespace FenraLor
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
                 commands = builder.Commands;
 
@@ -1083,16 +1080,16 @@ namespace FenraLor
                 string text = GLOBAL_RETAILER_NAME;
                 int length = GLOBAL_RETAILER_NAME.Length;
 
-                Bitmap r = GenerateBitmapFromString(text);
+                Bitmap bitmap = GenerateBitmapFromString(text);
                 Dictionary<int, int> dict = new Dictionary<int, int>();
                 int index = 0;
                 int endIndex = 0;
 
                 while (true)
                 {
-                    r.Dispose();
-                    r = GenerateBitmapFromString(text);
-                    if (r.Width > 400)
+                    bitmap.Dispose();
+                    bitmap = GenerateBitmapFromString(text);
+                    if (bitmap.Width > 400)
                     {
                         length--;
                         text = GLOBAL_RETAILER_NAME.Substring(index, length);
@@ -1127,16 +1124,15 @@ namespace FenraLor
                     startIndex = kvp.Key;
                 }
 
-                r.Dispose();
-                r = GenerateBitmapFromString(sb.ToString());
-                int pos = GetImagePosition(r, nPrintWidth);
-                builder.AppendBitmapWithAbsolutePosition(r, false, pos);
+                bitmap.Dispose();
+                bitmap = GenerateBitmapFromString(sb.ToString());
+                int pos = GetImagePosition(bitmap, nPrintWidth);
+                builder.AppendBitmapWithAbsolutePosition(bitmap, false, pos);
                 var commands = builder.Commands;
                 if (bDoubleResolution == true)
                 {
                     builder.Clear();
-                    byte[] outbtyes = AdjustResolution(commands);
-                    builder.AppendRaw(outbtyes);
+                    builder.AppendRaw(AdjustResolution(commands));
                 }
 
                 return Convert.ToBase64String(builder.Commands);
@@ -1164,8 +1160,7 @@ namespace FenraLor
                     if (bDoubleResolution == true)
                     {
                         builder.Clear();
-                        byte[] outbtyes = AdjustResolution(commands);
-                        builder.AppendRaw(outbtyes);
+                        builder.AppendRaw(AdjustResolution(commands));
                     }
                 }
 

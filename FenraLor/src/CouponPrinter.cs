@@ -37,10 +37,10 @@ class CouponPrinter
     private static extern uint GetPrinterSerialNumber(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImportAttribute("TSP100ELMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "GetPrinterSerialNumberW")]
-    private static extern uint GetPrinterSerialNumberEe(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
+    private static extern uint GetPrinterSerialNumberElmif(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImportAttribute("TSP100BLMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "GetPrinterSerialNumberW")]
-    private static extern uint GetPrinterSerialNumberWwBt(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
+    private static extern uint GetPrinterSerialNumberBlmif(string lpName, Char[] szSerialNumber, UInt32 nSize, out UInt32 lpnNeeded);
 
     [DllImport("TSP100LMIF.DLL", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "OpenPort")]
     static extern IntPtr OpenPort(String pPortName, String pPortSettings);
@@ -128,20 +128,20 @@ class CouponPrinter
                             DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(List<C2DMessage>));
                             try
                             {
-                                List<C2DMessage> messages2;
+                                List<C2DMessage> storedMessages;
                                 using (XmlReader reader = XmlReader.Create(msgPath))
                                 {
-                                    messages2 = (List<C2DMessage>)ser.ReadObject(reader);
+                                    storedMessages = (List<C2DMessage>)ser.ReadObject(reader);
                                     reader.Close();
                                 }
-                                foreach (C2DMessage m in messages2)
+                                foreach (C2DMessage m in storedMessages)
                                 {
                                     if (m.Id != message.Id)
                                     {
                                         messages.Add(m);
                                     }
                                 }
-                                messages2.Clear();
+                                storedMessages.Clear();
                             }
                             catch (System.IO.FileNotFoundException)
                             {
@@ -208,7 +208,7 @@ class CouponPrinter
                                 {
                                     using (common.BeginElement(@"Device Parameters"))
                                     {
-                                        portName = (string)common.GetElementText("PortName", "mPOPES200-001");
+                                        portName = common.GetElementText("PortName", "mPOPES200-001");
                                     }
                                 }
                             }
@@ -274,10 +274,10 @@ class CouponPrinter
                                     char[] lpsz = null;
                                     UInt32 size = 0;
 
-                                    GetPrinterSerialNumberEe(portName, lpsz, 0, out size);
+                                    GetPrinterSerialNumberElmif(portName, lpsz, 0, out size);
 
                                     lpsz = new char[size];
-                                    GetPrinterSerialNumberEe(portName, lpsz, size, out size);
+                                    GetPrinterSerialNumberElmif(portName, lpsz, size, out size);
 
                                     string bdName = new string(lpsz).TrimEnd('\0');
 
@@ -289,10 +289,10 @@ class CouponPrinter
                                     char[] lpsz = null;
                                     UInt32 size = 0;
 
-                                    GetPrinterSerialNumberWwBt(portName, lpsz, 0, out size);
+                                    GetPrinterSerialNumberBlmif(portName, lpsz, 0, out size);
 
                                     lpsz = new char[size];
-                                    GetPrinterSerialNumberWwBt(portName, lpsz, size, out size);
+                                    GetPrinterSerialNumberBlmif(portName, lpsz, size, out size);
 
                                     string bdName = new string(lpsz).TrimEnd('\0').Substring(3);
                                     pName = "COM:" + bdName;
@@ -357,18 +357,18 @@ class CouponPrinter
                                     }
 
                                     uint pos = 0;
-                                    uint size1 = (uint)data.Length;
+                                    uint remaining = (uint)data.Length;
                                     int startTime = System.Environment.TickCount;
 
-                                    while (size1 > 0)
+                                    while (remaining > 0)
                                     {
                                         uint written = 0;
 
-                                        written = printObj.WriteData(data, pos, size1);
+                                        written = printObj.WriteData(data, pos, remaining);
 
                                         pos += written;
 
-                                        size1 -= written;
+                                        remaining -= written;
 
                                         if (written == 0)
                                         {
@@ -398,7 +398,7 @@ class CouponPrinter
                                 {
                                     try
                                     {
-                                        int releaseResult = ReleasePort(handle);
+                                        ReleasePort(handle);
                                     }
                                     catch
                                     {
@@ -775,9 +775,9 @@ class CouponPrinter
         public string Parameters;
         public IntPtr SecurityDescriptor;
         public uint Attributes;
-        public uint Priority2;
+        public uint Priority;
         public uint DefaultPriority;
-        public uint StartTime2;
+        public uint StartTime;
         public uint UntilTime;
         public uint Status;
         public uint JobCount;
