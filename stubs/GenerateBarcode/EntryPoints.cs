@@ -1,5 +1,5 @@
 // Stand-in for the printer maker's native GenerateBarcode.dll, which cannot be had here. It offers
-// the four entry points BarcodeGenerator (005_StarIOExtension) calls, works on the same marshalled
+// the four entry points BarcodeGenerator (MivaDex.StarIOExtension) calls, works on the same marshalled
 // blocks BarcodeGenerator lays out, and hands the encoding to ZXing.Net.
 using System;
 using System.Collections.Generic;

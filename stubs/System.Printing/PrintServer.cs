@@ -1,6 +1,6 @@
 // Stand-in for the Windows print spooler's System.Printing (Mono has none): the local print server
 // holds the print queues installed in this process, each with its port and its jobs, so that
-// StarPrintPortJobMonitor (005_StarIOExtension) can count them. Only the members the monitor calls,
+// StarPrintPortJobMonitor (MivaDex.StarIOExtension) can count them. Only the members the monitor calls,
 // and the ones that install a queue and add or cancel a job.
 using System.Collections.Generic;
 using System.Linq;
