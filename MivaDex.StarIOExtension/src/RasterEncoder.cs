@@ -8,34 +8,34 @@ internal class RasterEncoder
     private static void WriteRasterBlocks(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim, bool compress)
     {
         leftPosition = ClampValue(leftPosition, 0, 1024);
-        int Yoffset = GetLimitedWidth(raster, 1024);
+        int width = GetLimitedWidth(raster, 1024);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
 
         for (int lineoffset = 0; lineoffset < AreaHeight; ) // no increment
         {
-            byte[] imageData = CreateStarGraphicBuffer(Yoffset);
+            byte[] imageData = CreateEscGsSBuffer(width);
             int imageDataIndex = 9;
 
             int linesToProcess = 8;
             int remain = (AreaHeight - lineoffset);
             if (remain < 8) linesToProcess = remain;
 
-            bool flag = false;
-            int length = FillStarGraphicLines(ref imageData, ref imageDataIndex, ref linesToProcess, ref flag, Yoffset, lineoffset, raster);
+            bool skipLine = false;
+            int length = FillEscGsSLines(ref imageData, ref imageDataIndex, ref linesToProcess, ref skipLine, width, lineoffset, raster);
             if (length != -1)
             {
-                if (trim) TrimStarGraphicData(ref imageData, ref imageDataIndex, Yoffset, length, linesToProcess);
+                if (trim) TrimEscGsSData(ref imageData, ref imageDataIndex, width, length, linesToProcess);
                 SetLineCount(ref imageData, linesToProcess);
-                if (compress) CompressStarGraphicData(ref imageData, ref imageDataIndex, Yoffset, linesToProcess);
+                if (compress) CompressEscGsSData(ref imageData, ref imageDataIndex, width, linesToProcess);
                 FlushRasterFeed(commands, ref lines);
                 AddAbsolutePosition(commands, leftPosition, forcePosition);
                 AppendBytes(commands, imageData, imageDataIndex);
 
                 lineoffset += linesToProcess - 1;
 
-                if (flag)
+                if (skipLine)
                 {
                     lines++;
                     lineoffset++;
@@ -65,7 +65,7 @@ internal class RasterEncoder
     public static void WriteRasterRowsPacked(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim)
     {
         leftPosition = ClampValue(leftPosition, 0, 1024);
-        int Yoffset = GetLimitedWidth(raster, 1024);
+        int width = GetLimitedWidth(raster, 1024);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
@@ -73,14 +73,14 @@ internal class RasterEncoder
 
         while (line < AreaHeight)
         {
-            byte[] imageData = CreateEscKBuffer(Yoffset);
+            byte[] imageData = CreateEscKBuffer(width);
             int imageDataIndex = 4;
 
             int mlineCount = 24;
             int remain = (AreaHeight - line);
             if (remain < 24) mlineCount = remain;
 
-            int length = FillEscKLines(ref imageData, ref imageDataIndex, mlineCount, Yoffset, line, raster);
+            int length = FillEscKLines(ref imageData, ref imageDataIndex, mlineCount, width, line, raster);
             if (length != -1)
             {
                 for (int j = mlineCount; j < 24; j++)
@@ -88,7 +88,7 @@ internal class RasterEncoder
                     imageDataIndex += (GetLimitedWidth(raster, 1024) + 7) / 8;
                 }
 
-                if (trim) TrimEscKData(ref imageData, ref imageDataIndex, Yoffset, length, mlineCount);
+                if (trim) TrimEscKData(ref imageData, ref imageDataIndex, width, length, mlineCount);
                 FlushRasterFeed(commands, ref lines);
                 AddAbsolutePosition(commands, leftPosition, forcePosition);
                 AppendBytes(commands, imageData, imageDataIndex);
@@ -110,7 +110,7 @@ internal class RasterEncoder
     public static void WriteRasterSourceBlocks(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim)
     {
         leftPosition = PrintPortHelper.Clamp(leftPosition, 0, 1024);
-        int Yoffset = PrintPortHelper.Clamp(raster.Width, 0, 1024);
+        int width = PrintPortHelper.Clamp(raster.Width, 0, 1024);
         int AreaHeight = raster.Height;
 
         int lines = 0;
@@ -118,19 +118,19 @@ internal class RasterEncoder
 
         while (line < AreaHeight)
         {
-            byte[] imageData = CreateEscXBuffer(Yoffset);
+            byte[] imageData = CreateEscXBuffer(width);
             int imageDataindex = 4;
 
             int mlineCount = 24;
             int remain = (AreaHeight - line);
             if (remain < 24) mlineCount = remain;
 
-            int rightOfs = FindRightmostDarkPixel(raster, line, Yoffset);
+            int rightOfs = FindRightmostDarkPixel(raster, line, width);
             if (rightOfs != -1)
             {
-                FillEscXColumns(ref imageData, ref imageDataindex, ref rightOfs, mlineCount, Yoffset, line, raster);
+                FillEscXColumns(ref imageData, ref imageDataindex, ref rightOfs, mlineCount, width, line, raster);
 
-                if (trim) TrimEscXData(ref imageData, ref imageDataindex, Yoffset, rightOfs);
+                if (trim) TrimEscXData(ref imageData, ref imageDataindex, width, rightOfs);
                 FlushRasterFeed(commands, ref lines);
                 AddAbsolutePosition(commands, leftPosition, forcePosition);
                 AppendBytes(commands, imageData, imageDataindex);
@@ -161,7 +161,7 @@ internal class RasterEncoder
     public static void WriteRasterBitmapLines(List<byte> commands, MonochromeRasterizer raster, int leftMargin, bool trim)
     {
         leftMargin = ClampValue(leftMargin, 0, 1024);
-        int Yoffset = GetMarginLimitedWidth(raster, 1024, leftMargin);
+        int width = GetMarginLimitedWidth(raster, 1024, leftMargin);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
@@ -169,12 +169,12 @@ internal class RasterEncoder
 
         while (line < AreaHeight)
         {
-            byte[] imageData = CreateBitmapLineBuffer(leftMargin, Yoffset);
+            byte[] imageData = CreateBitmapLineBuffer(leftMargin, width);
             int imageDataindex = 3;
 
             ClearMarginBytes(ref imageData, ref imageDataindex, leftMargin);
 
-            int rightOfs = FillBitmapLine(ref imageData, ref imageDataindex, Yoffset, leftMargin, line, raster);
+            int rightOfs = FillBitmapLine(ref imageData, ref imageDataindex, width, leftMargin, line, raster);
             if (rightOfs != -1)
             {
                 if (trim) SetBitmapLineLength(ref imageData, ref imageDataindex, rightOfs);
@@ -195,7 +195,7 @@ internal class RasterEncoder
     public static void WriteRasterBytesGrouped(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim)
     {
         leftPosition = ClampValue(leftPosition, 0, 1024);
-        int Yoffset = GetLimitedWidth(raster, 1024);
+        int width = GetLimitedWidth(raster, 1024);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
@@ -203,25 +203,25 @@ internal class RasterEncoder
 
         while (line < AreaHeight)
         {
-            byte[] imageData = CreateGsV0Buffer(Yoffset);
+            byte[] imageData = CreateGsV0Buffer(width);
             int imageDataindex = 8;
 
             int mlineCount = 8;
             int remain = (AreaHeight - line);
             if (remain < 8) mlineCount = remain;
 
-            bool flag = false;
-            int length = FillGsV0Lines(ref imageData, ref imageDataindex, ref mlineCount, ref flag, Yoffset, line, raster);
+            bool skipLine = false;
+            int length = FillGsV0Lines(ref imageData, ref imageDataindex, ref mlineCount, ref skipLine, width, line, raster);
             if (length != -1)
             {
-                if (trim) TrimGsV0Data(ref imageData, ref imageDataindex, Yoffset, length, mlineCount);
+                if (trim) TrimGsV0Data(ref imageData, ref imageDataindex, width, length, mlineCount);
                 SetLineCount(ref imageData, mlineCount);
                 FlushDotFeed(commands, ref lines);
                 AddEscPosPosition(commands, leftPosition, forcePosition);
                 AppendBytes(commands, imageData, imageDataindex);
                 line += mlineCount - 1;
 
-                if (flag)
+                if (skipLine)
                 {
                     lines++;
                     line++;
@@ -241,7 +241,7 @@ internal class RasterEncoder
     public static void WriteRasterRows24(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim)
     {
         leftPosition = ClampValue(leftPosition, 0, 1024);
-        int Yoffset = GetLimitedWidth(raster, 1024);
+        int width = GetLimitedWidth(raster, 1024);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
@@ -249,17 +249,17 @@ internal class RasterEncoder
 
         while (line < AreaHeight)
         {
-            byte[] imageData = CreateEscStar24Buffer(Yoffset);
+            byte[] imageData = CreateEscStar24Buffer(width);
             int imageDataindex = 5;
 
             int mlineCount = 24;
             int remain = (AreaHeight - line);
             if (remain < 24) mlineCount = remain;
 
-            int length = FillEscStar24Columns(ref imageData, ref imageDataindex, mlineCount, Yoffset, line, raster);
+            int length = FillEscStar24Columns(ref imageData, ref imageDataindex, mlineCount, width, line, raster);
             if (length != -1)
             {
-                if (trim) TrimEscStar24Data(ref imageData, ref imageDataindex, Yoffset, length);
+                if (trim) TrimEscStar24Data(ref imageData, ref imageDataindex, width, length);
                 FlushSpacingFeed(commands, ref lines);
                 AddEscPosPosition(commands, leftPosition, forcePosition);
                 AppendBytes(commands, imageData, imageDataindex);
@@ -279,22 +279,22 @@ internal class RasterEncoder
     public static void WriteRasterBlockHeader(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim, bool omitPageMode)
     {
         leftPosition = ClampValue(leftPosition, 0, 1024);
-        int Yoffset = GetAlignedWidth(raster, 1024, true);
+        int width = GetAlignedWidth(raster, 1024, true);
         int AreaHeight = GetAreaHeight(raster);
 
-        AddPageModeHeader(commands, Yoffset, AreaHeight, ref leftPosition, omitPageMode);
+        AddPageModeHeader(commands, width, AreaHeight, ref leftPosition, omitPageMode);
 
         for (int line = 0; line < AreaHeight; line += 24)
         {
-            byte[] imageData = CreateBlockBuffer(Yoffset);
+            byte[] imageData = CreateBlockBuffer(width);
             int imageDataindex = 0;
 
             int remain = (AreaHeight - line);
             remain = remain < 24 ? remain : 24;
 
-            FillBlockLines(ref imageData, ref imageDataindex, remain, Yoffset, line, raster);
+            FillBlockLines(ref imageData, ref imageDataindex, remain, width, line, raster);
 
-            CompressBlockData(ref imageData, ref imageDataindex, Yoffset, remain);
+            CompressBlockData(ref imageData, ref imageDataindex, width, remain);
 
             AddEscPosPosition(commands, leftPosition, forcePosition);
             AppendBytes(commands, imageData, imageDataindex);
@@ -308,23 +308,23 @@ internal class RasterEncoder
     public static void WriteRasterRows8(List<byte> commands, MonochromeRasterizer raster, int leftPosition, bool forcePosition, bool trim)
     {
         leftPosition = ClampValue(leftPosition, 0, 255);
-        int Yoffset = GetLimitedWidth(raster, 255);
+        int width = GetLimitedWidth(raster, 255);
         int AreaHeight = GetAreaHeight(raster);
 
         int lines = 0;
 
         for (int line = 0; line < AreaHeight; line += 8)
         {
-            byte[] imageData = CreateEscK8Buffer(Yoffset);
+            byte[] imageData = CreateEscK8Buffer(width);
             int imageDataindex = 4;
 
             int remain = (AreaHeight - line);
             remain = remain < 8 ? remain : 8;
 
-            int length = FillEscK8Line(ref imageData, ref imageDataindex, remain, Yoffset, line, raster);
+            int length = FillEscK8Line(ref imageData, ref imageDataindex, remain, width, line, raster);
             if (length != -1)
             {
-                if (trim) TrimEscK8Data(ref imageData, ref imageDataindex, Yoffset, length);
+                if (trim) TrimEscK8Data(ref imageData, ref imageDataindex, width, length);
 
                 FlushBitImageFeed(commands, ref lines);
                 AddAbsolutePosition(commands, leftPosition, forcePosition);
@@ -392,7 +392,7 @@ internal class RasterEncoder
         return value;
     }
 
-    private static byte[] CreateStarGraphicBuffer(int width)
+    private static byte[] CreateEscGsSBuffer(int width)
     {
         byte[] buffer = new byte[9 + (width + 7) / 8 * 8];
         buffer[0] = CommandBytes.EscapeByte;
@@ -583,7 +583,7 @@ internal class RasterEncoder
         return bits;
     }
 
-    private static int FillStarGraphicLines(ref byte[] data, ref int index, ref int lineCount, ref bool skipLine, int width, int line, MonochromeRasterizer raster)
+    private static int FillEscGsSLines(ref byte[] data, ref int index, ref int lineCount, ref bool skipLine, int width, int line, MonochromeRasterizer raster)
     {
         return FillRasterLines(ref data, ref index, ref lineCount, ref skipLine, width, line, raster);
     }
@@ -701,20 +701,20 @@ internal class RasterEncoder
         return result;
     }
 
-    private static void TrimStarGraphicData(ref byte[] data, ref int index, int width, int length, int lineCount)
+    private static void TrimEscGsSData(ref byte[] data, ref int index, int width, int length, int lineCount)
     {
         TrimRasterData(ref data, ref index, width, 4, 5, length, 9, lineCount);
     }
 
-    private static void CompressStarGraphicData(ref byte[] data, ref int index, int width, int lineCount)
+    private static void CompressEscGsSData(ref byte[] data, ref int index, int width, int lineCount)
     {
         int dataLength = index - 9;
         var rawData = new byte[dataLength];
         Array.Copy(data, 9, rawData, 0, dataLength);
 
-        var list = CompressRunLength(rawData, dataLength - 1, Emulation.StarPRNTL);
+        var compressed = CompressRunLength(rawData, dataLength - 1, Emulation.StarPRNTL);
 
-        if (list.Count > index - 1)
+        if (compressed.Count > index - 1)
         {
             return;
         }
@@ -725,17 +725,17 @@ internal class RasterEncoder
         header[2] = 88;
         header[3] = 1;
         Array.Copy(data, 4, header, 4, 4);
-        header[8] = (byte)(list.Count % 256);
-        header[9] = (byte)(list.Count / 256);
+        header[8] = (byte)(compressed.Count % 256);
+        header[9] = (byte)(compressed.Count / 256);
         header[10] = 0;
         header[11] = 0;
         header[12] = 0;
 
-        var list2 = new List<byte>();
-        list2.AddRange(header);
-        list2.AddRange(list.ToArray());
+        var command = new List<byte>();
+        command.AddRange(header);
+        command.AddRange(compressed.ToArray());
 
-        data = list2.ToArray();
+        data = command.ToArray();
         index = data.Length;
     }
 
@@ -783,18 +783,18 @@ internal class RasterEncoder
 
     private static void CompressBlockData(ref byte[] data, ref int index, int width, int lineCount)
     {
-        List<byte> list = CompressRunLength(data, index - 1, Emulation.EscPosMobile);
+        List<byte> compressed = CompressRunLength(data, index - 1, Emulation.EscPosMobile);
         bool useCompressed = true;
-        if (list.Count > index - 1)
+        if (compressed.Count > index - 1)
         {
             useCompressed = false;
         }
 
-        byte[] value;
-        byte[] value2;
+        byte[] header;
+        byte[] body;
         if (useCompressed)
         {
-            value = new byte[]
+            header = new byte[]
             {
                 CommandBytes.EscapeByte,
                 88,
@@ -802,11 +802,11 @@ internal class RasterEncoder
                 (byte)(width / 8),
                 (byte)lineCount
             };
-            value2 = list.ToArray();
+            body = compressed.ToArray();
         }
         else
         {
-            value = new byte[]
+            header = new byte[]
             {
                 CommandBytes.EscapeByte,
                 88,
@@ -814,15 +814,15 @@ internal class RasterEncoder
                 (byte)(width / 8),
                 (byte)lineCount
             };
-            var array = new byte[index];
-            Array.Copy(data, 0, array, 0, index);
-            value2 = array;
+            var raw = new byte[index];
+            Array.Copy(data, 0, raw, 0, index);
+            body = raw;
         }
 
-        var list2 = new List<byte>();
-        list2.AddRange(value);
-        list2.AddRange(value2);
-        data = list2.ToArray();
+        var command = new List<byte>();
+        command.AddRange(header);
+        command.AddRange(body);
+        data = command.ToArray();
         index = data.Length;
     }
 
@@ -839,7 +839,7 @@ internal class RasterEncoder
 
     private static List<byte> CompressRunLength(byte[] data, int lastIndex, Emulation emulation)
     {
-        var list = new List<byte>();
+        var encoded = new List<byte>();
         int position = 0;
         while (position < lastIndex + 1)
         {
@@ -847,9 +847,9 @@ internal class RasterEncoder
             int consumed;
             if (remaining < 2)
             {
-                var array = new byte[remaining + 1];
-                Array.Copy(data, position, array, 0, remaining + 1);
-                AddLiteralRun(list, array, emulation);
+                var run = new byte[remaining + 1];
+                Array.Copy(data, position, run, 0, remaining + 1);
+                AddLiteralRun(encoded, run, emulation);
                 consumed = remaining + 1;
             }
             else
@@ -857,21 +857,21 @@ internal class RasterEncoder
                 int repeat = CountRepeats(data, position, lastIndex, GetMaxRunLength(emulation));
                 if (repeat >= 3)
                 {
-                    AddRepeatRun(list, data[position], repeat, emulation);
+                    AddRepeatRun(encoded, data[position], repeat, emulation);
                     consumed = repeat;
                 }
                 else
                 {
                     int literal = CountLiterals(data, position, lastIndex, GetMaxRunLength(emulation));
-                    byte[] array2 = new byte[literal];
-                    Array.Copy(data, position, array2, 0, literal);
-                    AddLiteralRun(list, array2, emulation);
+                    byte[] run = new byte[literal];
+                    Array.Copy(data, position, run, 0, literal);
+                    AddLiteralRun(encoded, run, emulation);
                     consumed = literal;
                 }
             }
             position += consumed;
         }
-        return list;
+        return encoded;
     }
 
     private static void AddRepeatRun(List<byte> list, byte value, int count, Emulation emulation)
@@ -888,18 +888,18 @@ internal class RasterEncoder
 
     private static int CountRepeats(byte[] data, int start, int lastIndex, int maxLength)
     {
-        byte b = data[start];
-        int num = 1;
+        byte value = data[start];
+        int count = 1;
         for (int i = 1; i < maxLength; i++)
         {
-            int num2 = start + i;
-            if (lastIndex < num2 || b != data[num2])
+            int index = start + i;
+            if (lastIndex < index || value != data[index])
             {
                 break;
             }
-            num++;
+            count++;
         }
-        return num;
+        return count;
     }
 
     private static int CountLiterals(byte[] data, int start, int lastIndex, int maxLength)
@@ -1107,7 +1107,7 @@ internal class RasterEncoder
         {
             commands.AddRange(new byte[]
             {
-                27,
+                CommandBytes.EscapeByte,
                 36,
                 (byte)(position % 256),
                 (byte)(position / 256)
@@ -1117,14 +1117,14 @@ internal class RasterEncoder
 
     private static void AddPageModeHeader(List<byte> commands, int width, int height, ref int leftPosition, bool omitPageMode)
     {
-        byte[] array;
+        byte[] header;
         if (omitPageMode)
         {
-            array = new byte[0];
+            header = new byte[0];
         }
         else
         {
-            array = new byte[]
+            header = new byte[]
             {
                 CommandBytes.EscapeByte,
                 76,
@@ -1141,7 +1141,7 @@ internal class RasterEncoder
             };
             leftPosition = 0;
         }
-        commands.AddRange(array);
+        commands.AddRange(header);
     }
 
     private static void AddFormFeed(List<byte> commands, bool omitPageMode)
