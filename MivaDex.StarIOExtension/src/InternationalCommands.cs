@@ -13,7 +13,7 @@ internal class InternationalCommands
 	/// </summary>
 	public static void AppendInternationalCode(List<byte> commands, InternationalType type)
 	{
-		Dictionary<InternationalType, byte> array = new Dictionary<InternationalType, byte>()
+		Dictionary<InternationalType, byte> codes = new Dictionary<InternationalType, byte>()
 		{
 			{ InternationalType.USA, 0 },
 			{ InternationalType.France, 1 },
@@ -33,7 +33,7 @@ internal class InternationalCommands
 			{ InternationalType.Legal, 64 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, array[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, codes[type] });
 	}
 
 	public static void AppendInternationalCodeReserved(List<byte> commands, InternationalType type)
@@ -46,7 +46,7 @@ internal class InternationalCommands
 	/// </summary>
 	public static void AppendInternationalCodeLegacy(List<byte> commands, InternationalType type)
 	{
-		Dictionary<InternationalType, byte> array = new Dictionary<InternationalType, byte>()
+		Dictionary<InternationalType, byte> codes = new Dictionary<InternationalType, byte>()
 		{
 			{ InternationalType.USA, 0 },
 			{ InternationalType.France, 1 },
@@ -66,7 +66,7 @@ internal class InternationalCommands
 			{ InternationalType.Legal, 0 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, array[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, codes[type] });
 	}
 
 	/// <summary>
@@ -75,7 +75,7 @@ internal class InternationalCommands
 	/// </summary>
 	public static void AppendInternationalCodeCompact(List<byte> commands, InternationalType type)
 	{
-		Dictionary<InternationalType, byte> array = new Dictionary<InternationalType, byte>()
+		Dictionary<InternationalType, byte> codes = new Dictionary<InternationalType, byte>()
 		{
 			{ InternationalType.USA, 0 },
 			{ InternationalType.France, 1 },
@@ -95,6 +95,6 @@ internal class InternationalCommands
 			{ InternationalType.Legal, 0 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, array[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x52, codes[type] });
 	}
 }

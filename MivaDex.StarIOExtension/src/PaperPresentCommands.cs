@@ -43,14 +43,14 @@ internal class PaperPresentCommands
 	/// </summary>
 	public static void WritePaperPresentStatusBytes(List<byte> commands, PaperPresentStatusType type)
 	{
-		Dictionary<PaperPresentStatusType, byte> array = new Dictionary<PaperPresentStatusType, byte>()
+		Dictionary<PaperPresentStatusType, byte> codes = new Dictionary<PaperPresentStatusType, byte>()
 		{
 			{ PaperPresentStatusType.Invalid, 0 },
 			{ PaperPresentStatusType.Valid, 1 },
 			{ PaperPresentStatusType.Default, 255 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.TwentyTwoByte, CommandBytes.TwentyByte, array[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.TwentyTwoByte, CommandBytes.TwentyByte, codes[type] });
 	}
 
 }

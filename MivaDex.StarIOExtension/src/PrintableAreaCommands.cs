@@ -24,7 +24,7 @@ internal class PrintableAreaCommands
 
 	private static void AppendPrintableAreaType(List<byte> commands, PrintableAreaType type)
 	{
-		Dictionary<PrintableAreaType, byte> array = new Dictionary<PrintableAreaType, byte>()
+		Dictionary<PrintableAreaType, byte> codes = new Dictionary<PrintableAreaType, byte>()
 		{
 			{ PrintableAreaType.Standard, 0 },
 			{ PrintableAreaType.Type1, 1 },
@@ -33,6 +33,6 @@ internal class PrintableAreaCommands
 			{ PrintableAreaType.Type4, 4 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x41, array[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x41, codes[type] });
 	}
 }
