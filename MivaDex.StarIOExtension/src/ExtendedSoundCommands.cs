@@ -41,27 +41,27 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         // Branches are chosen by which keys were set, not by their values.
         if (setting.SoundStorageArea == MelodySpeakerSoundStorageArea.Area1 && setting.HasKey(ResourceStrings.Lookup(14029)) && !setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction1(setting.SoundNumber);
+            this.AppendArea1Sound(setting.SoundNumber);
         }
         else if (setting.SoundStorageArea == MelodySpeakerSoundStorageArea.Area2 && setting.HasKey(ResourceStrings.Lookup(14029)) && !setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction2(setting.SoundNumber);
+            this.AppendArea2Sound(setting.SoundNumber);
         }
         else if (!setting.HasKey(ResourceStrings.Lookup(14046)) && !setting.HasKey(ResourceStrings.Lookup(14029)) && setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction3(setting.Volume);
+            this.AppendDefaultSoundWithVolume(setting.Volume);
         }
         else if (setting.SoundStorageArea == MelodySpeakerSoundStorageArea.Area1 && setting.HasKey(ResourceStrings.Lookup(14029)) && setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction4(setting.SoundNumber, setting.Volume);
+            this.AppendArea1SoundWithVolume(setting.SoundNumber, setting.Volume);
         }
         else if (setting.SoundStorageArea == MelodySpeakerSoundStorageArea.Area2 && setting.HasKey(ResourceStrings.Lookup(14029)) && setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction5(setting.SoundNumber, setting.Volume);
+            this.AppendArea2SoundWithVolume(setting.SoundNumber, setting.Volume);
         }
         else if (!setting.HasKey(ResourceStrings.Lookup(14046)) && !setting.HasKey(ResourceStrings.Lookup(14029)) && !setting.HasKey(ResourceStrings.Lookup(14073)))
         {
-            this.RunAction6();
+            this.AppendDefaultSound();
         }
         else
         {
@@ -71,7 +71,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         }
     }
 
-    private void RunAction1(int no)
+    private void AppendArea1Sound(int no)
     {
         var sound = no;
         if (7 < no || no < 0)
@@ -84,7 +84,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         this.AppendMappedSoundCodes(new byte[] { (byte)sound, 0x00 });
     }
 
-    private void RunAction2(int no)
+    private void AppendArea2Sound(int no)
     {
         var sound = no;
         if (7 < no || no < 0)
@@ -95,7 +95,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         this.AppendMappedSoundCodes(new byte[] { (byte)sound, 0x00 });
     }
 
-    private void RunAction3(int vol)
+    private void AppendDefaultSoundWithVolume(int vol)
     {
         // ConvertVolume maps the sentinels to this builder's codes 0, 1 and 15 before the 0-15
         // check.
@@ -108,7 +108,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         this.AppendMappedSoundCodes(new byte[] { 0x00, (byte)volume });
     }
 
-    private void RunAction4(int no, int vol)
+    private void AppendArea1SoundWithVolume(int no, int vol)
     {
         var sound = no;
         if (7 < no || no < 0)
@@ -124,7 +124,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         this.AppendMappedSoundCodes(new byte[] { (byte)sound, (byte)volume });
     }
 
-    private void RunAction5(int no, int vol)
+    private void AppendArea2SoundWithVolume(int no, int vol)
     {
         var sound = no;
         if (7 < no || no < 0)
@@ -140,7 +140,7 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         this.AppendMappedSoundCodes(new byte[] { (byte)sound, (byte)volume });
     }
 
-    private void RunAction6()
+    private void AppendDefaultSound()
     {
         this.AppendSoundSequences(new byte[] { 0xFD, 0x1F });
         this.AppendMappedSoundCodes(new byte[] { 0x00, 0x00 });
@@ -162,9 +162,9 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         WaveData header;
         try
         {
-            var temp = new WaveFileParser();
-            temp.ReadWave(data);
-            header = temp.Wave;
+            var parser = new WaveFileParser();
+            parser.ReadWave(data);
+            header = parser.Wave;
         }
         catch (Exception)
         {
@@ -204,12 +204,12 @@ class ExtendedSoundCommands : MelodyCommandBuilder
         }
 
         // The length goes out as three bytes, low first: 70000 gives 0x70, 0x11, 0x01.
-        int raw_length = bytes.Length;
-        int raw_length_part1 = raw_length / 65536;
-        int raw_length_part2 = raw_length - (raw_length_part1 * 65536);
-        int raw_length_part3 = raw_length_part2 / 256;
-        int raw_length_part4 = raw_length_part2 % 256;
-        this.AddCommands(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, (byte)'s', (byte)'R', format, vol, (byte)raw_length_part4, (byte)raw_length_part3, (byte)raw_length_part1 });
+        int length = bytes.Length;
+        int lengthHigh = length / 65536;
+        int lengthRest = length - (lengthHigh * 65536);
+        int lengthMiddle = lengthRest / 256;
+        int lengthLow = lengthRest % 256;
+        this.AddCommands(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, (byte)'s', (byte)'R', format, vol, (byte)lengthLow, (byte)lengthMiddle, (byte)lengthHigh });
         this.AddCommands(bytes);
     }
 
