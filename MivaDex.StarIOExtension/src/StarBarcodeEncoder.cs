@@ -191,9 +191,9 @@ internal class StarBarcodeEncoder
         // the intended value.
         height = Clamp(height, 1, 255);
 
-        byte[] data1 = EncodeData(data, symbology);
+        byte[] encoded = EncodeData(data, symbology);
 
-        AppendStarCommand(command, data1, symbology, width, height, hri);
+        AppendStarCommand(command, encoded, symbology, width, height, hri);
     }
 
     /// <summary>
@@ -270,37 +270,37 @@ internal class StarBarcodeEncoder
     /// </summary>
     private static byte[] EncodeData(byte[] data, BarcodeSymbology symbology)
     {
-        byte[] data1;
+        byte[] encoded;
 
         switch (symbology)
         {
             case BarcodeSymbology.Code93: // Code 93
-                data1 = data;
+                encoded = data;
                 break;
 
             case BarcodeSymbology.Code128: // Code 128
-                data1 = BarcodeEncoder.EncodeStandard(data);
+                encoded = BarcodeEncoder.EncodeStandard(data);
                 break;
 
             default:
-                data1 = data;
+                encoded = data;
                 break;
         }
 
-        return data1;
+        return encoded;
     }
 
     private static void AppendStarCommand(List<byte> command, byte[] data, BarcodeSymbology symbology, BarcodeWidth width, int height, bool hri)
     {
         Emulation emulation = Emulation.StarPRNT;
 
-        byte symbology1 = GetSymbologyByte(symbology, emulation);
-        byte hri1 = GetHriByte(hri, emulation);
-        byte width1 = GetWidthByte(width, emulation);
+        byte symbologyByte = GetSymbologyByte(symbology, emulation);
+        byte hriByte = GetHriByte(hri, emulation);
+        byte widthByte = GetWidthByte(width, emulation);
 
         if (data != null)
         {
-            command.AddRange(new byte[] { (byte)'\x1b', (byte)'b', symbology1, hri1, width1, (byte)height });
+            command.AddRange(new byte[] { (byte)'\x1b', (byte)'b', symbologyByte, hriByte, widthByte, (byte)height });
             command.AddRange(data);
         }
         
@@ -339,14 +339,14 @@ internal class StarBarcodeEncoder
             }
         }
 
-        byte symbology1 = GetSymbologyByte(symbology, emulation);
-        byte hri1 = GetHriByte(hri, emulation);
-        byte width1 = GetWidthByte(width, emulation);
+        byte symbologyByte = GetSymbologyByte(symbology, emulation);
+        byte hriByte = GetHriByte(hri, emulation);
+        byte widthByte = GetWidthByte(width, emulation);
 
         // The ESC/POS sequence sets text position, height and module width before the print
         // command, then sends the symbology byte and a one-byte data length. The clamp keeps the
         // height cast lossless.
-        command.AddRange(new byte[] { 0x1d, 0x48, hri1, 0x1d, 0x68, (byte)height, (byte)0x1d, 0x77, width1, 0x1d, 0x6b, symbology1, (byte)data.Length });
+        command.AddRange(new byte[] { 0x1d, 0x48, hriByte, 0x1d, 0x68, (byte)height, 0x1d, 0x77, widthByte, 0x1d, 0x6b, symbologyByte, (byte)data.Length });
         command.AddRange(data);
 
         if (mobile)
@@ -360,10 +360,10 @@ internal class StarBarcodeEncoder
     {
         blockSet.Generate(data, width);
 
-        byte[] data2;
+        byte[] barRow;
 
         // With no raster, nothing is appended for the bars.
-        if ((data2 = blockSet.GetBarcodeRaster()) == null)
+        if ((barRow = blockSet.GetBarcodeRaster()) == null)
         {
             return;
         }
@@ -378,7 +378,7 @@ internal class StarBarcodeEncoder
             // The same bar row is sent once per dot line, so height is a count of repeated rows.
             // The width goes low byte first: for example, byteWidth 300 gives 0x2C, 0x01.
             command.AddRange(new byte[] { 0x62, (byte)(byteWidth % 256), (byte)(byteWidth / 256) });
-            command.AddRange(data2);
+            command.AddRange(barRow);
 
             line++;
         }
@@ -386,15 +386,15 @@ internal class StarBarcodeEncoder
 
     private static void AppendTextRaster(List<byte> command, BarcodeSymbology symbology, int option, BarcodeBlockSet blockSet)
     {
-        byte[] data2;
+        byte[] textRaster;
 
         // With no text raster, neither the framing commands nor any rows are written.
-        if ((data2 = blockSet.GetTextRaster()) == null)
+        if ((textRaster = blockSet.GetTextRaster()) == null)
         {
             return;
         }
         
-        int width2 = blockSet.GetByteWidth();
+        int byteWidth = blockSet.GetByteWidth();
 
         // The text rows sit between two commands that differ only in their fifth byte. The closing
         // one always follows the last row.
@@ -404,10 +404,10 @@ internal class StarBarcodeEncoder
 
         while (index < BarcodeBlockSet.TextLineCount)
         {
-            command.AddRange(new byte[] { 0x62, (byte)((width2) % 256), (byte)((width2) / 256) });
-            // The text raster holds TextLineCount rows of width2 bytes each, back to back. Row
-            // index starts at offset index * width2.
-            command.AddRange(data2.Skip(index * width2).Take(width2).ToArray());
+            command.AddRange(new byte[] { 0x62, (byte)((byteWidth) % 256), (byte)((byteWidth) / 256) });
+            // The text raster holds TextLineCount rows of byteWidth bytes each, back to back. Row
+            // index starts at offset index * byteWidth.
+            command.AddRange(textRaster.Skip(index * byteWidth).Take(byteWidth).ToArray());
 
             index++;
         }
