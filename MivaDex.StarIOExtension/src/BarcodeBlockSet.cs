@@ -7,8 +7,8 @@ using MivaDex.StarIOExtension;
 /// BarcodeEncoder for Code128). Generate runs the encoder's print hook, which draws the symbol as
 /// one raster row: the bars start after the left position given to the constructor, 8 dots a
 /// byte, the first dot in the high bit. BarcodeEncoder names its hooks differently
-/// (WriteBarcodeData, EncodeData, ToCodeString, EncodeToIndices, zd, zf); each of those names
-/// leads to the one beside it here.
+/// (WriteBarcodeData, EncodeData, ToCodeString, EncodeToIndices); each of those names leads to
+/// the one beside it here.
 /// </summary>
 internal abstract class BarcodeBlockSet
 {
@@ -212,19 +212,9 @@ internal abstract class BarcodeBlockSet
 		SetRaster(dots);
 	}
 
-	protected void zd(byte[] data, BarcodeWidth width, bool option)
-	{
-		PrintWithModuleWidth(data, width, option);
-	}
-
 	protected static int GetValueWithBarcodeWidth(BarcodeWidth width, Dictionary<BarcodeWidth, int> table)
 	{
 		return table[width];
-	}
-
-	protected static int zf(BarcodeWidth width, Dictionary<BarcodeWidth, int> table)
-	{
-		return GetValueWithBarcodeWidth(width, table);
 	}
 
 	/// <summary>

@@ -173,7 +173,7 @@ internal class BarcodeEncoder : BarcodeBlockSet
     internal override void WriteBarcodeData(byte[] data, BarcodeWidth Width)
     {
         // The third argument is always false on this path.
-        zd(data, Width, false);
+        PrintWithModuleWidth(data, Width, false);
     }
 
     protected override byte[] EncodeData(byte[] data)
@@ -346,7 +346,7 @@ internal class BarcodeEncoder : BarcodeBlockSet
 
     protected override int GetModuleWidth(BarcodeWidth x)
     {
-        return zf(x, ModuleToDotDict);
+        return GetValueWithBarcodeWidth(x, ModuleToDotDict);
     }
 
     internal static byte[] EncodeStandard(byte[] data)
