@@ -72,11 +72,11 @@ internal static class BarcodeChecksums
 	/// Returns two check values. The first is over data, and the second is over data plus the first
 	/// value, so the order of the two steps matters.
 	/// </summary>
-	internal static byte[] AppendCode128Checksums(List<byte> data)
+	internal static byte[] ComputeCode93CheckCharacters(List<byte> data)
 	{
 		List<byte> sub = new List<byte>();
 
-		sub.Add(Pdf417_Variable_Row(data));
+		sub.Add(ComputeCode93CheckC(data));
 
 		List<byte> total = new List<byte>();
 
@@ -84,7 +84,7 @@ internal static class BarcodeChecksums
 
 		total.AddRange(sub);
 
-		sub.Add(Pdf417_Variable_Line(total));
+		sub.Add(ComputeCode93CheckK(total));
 
 		return sub.ToArray();
 	}
@@ -93,7 +93,7 @@ internal static class BarcodeChecksums
 	/// Weights run from the right, 1 up to 20 and then wrap back to 1. The element at index 0 is
 	/// skipped. The result is taken mod 47.
 	/// </summary>
-	static byte Pdf417_Variable_Row(List<byte> data)
+	static byte ComputeCode93CheckC(List<byte> data)
 	{
 		int sub = 0;
 
@@ -110,7 +110,7 @@ internal static class BarcodeChecksums
 	/// <summary>
 	/// Same as the previous method except that the weights wrap after 15.
 	/// </summary>
-	static byte Pdf417_Variable_Line(List<byte> data)
+	static byte ComputeCode93CheckK(List<byte> data)
 	{
 		int sub = 0;
 

@@ -71,7 +71,7 @@ class Code93Encoder : BarcodeBlockSet
 		// changes the checksum.
 		data.Add ((byte)'/');
 		foreach (byte character in characters) {
-			byte[] transformedCharacter = ConvertToTransformedCharacterForPdf417 (character);
+			byte[] transformedCharacter = ConvertToTransformedCharacter (character);
 
 			if (transformedCharacter.Length == 0) {
 				return null;
@@ -81,7 +81,7 @@ class Code93Encoder : BarcodeBlockSet
 		}
 		// The checksum bytes are appended after the leading marker and payload and before the
 		// closing '/'.
-		data.AddRange (BarcodeChecksums.AppendCode128Checksums (data));
+		data.AddRange (BarcodeChecksums.ComputeCode93CheckCharacters (data));
 		data.Add ((byte)'/');
 
 		return data.ToArray ();
@@ -126,17 +126,17 @@ class Code93Encoder : BarcodeBlockSet
 	}
 	#endregion
 
-	static byte[] ConvertToTransformedCharacterForPdf417 (byte source)
+	static byte[] ConvertToTransformedCharacter (byte source)
 	{
 		List<byte> destination = new List<byte> ();
 
 		if (dictionaryTransformedCharacter.ContainsKey (source)) {
-			int transformedCharacterForPdf417 = dictionaryTransformedCharacter[source];
+			int transformedCharacter = dictionaryTransformedCharacter[source];
 			// Two-byte output is shift then value; 4430 gives bytes 44 and 30.
-			if (100 <= transformedCharacterForPdf417) {
-				destination.Add ((byte)(transformedCharacterForPdf417 / 100));
+			if (100 <= transformedCharacter) {
+				destination.Add ((byte)(transformedCharacter / 100));
 			}
-			destination.Add ((byte)(transformedCharacterForPdf417 % 100));
+			destination.Add ((byte)(transformedCharacter % 100));
 		}
 
 		return destination.ToArray ();
