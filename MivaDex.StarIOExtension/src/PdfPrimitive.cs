@@ -342,7 +342,7 @@ static class ControlCommands
 
 static class PositionCommands2
 {
-    public static void SetRasterWidth(List<Byte> commands, int number)
+    public static void SetVerticalPosition(List<Byte> commands, int number)
     {
         // This uses a little-endian 16-bit split. For example, 640 gives n1 = 128 and n2 = 2.
         Byte n1 = (Byte)(number % 256);
@@ -351,12 +351,12 @@ static class PositionCommands2
         commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, 0x50, 0x34, n1, n2 }); // ESC GS P 4 n1 n2
     }
 
-    public static void NoOpRasterWidth(List<Byte> commands, int number)
+    public static void NoOpVerticalPosition(List<Byte> commands, int number)
     {
     }
 
     /// <summary>
-    /// This is the same two-byte split as SetRasterWidth, sent with the GS $ command.
+    /// This is the same two-byte split as SetVerticalPosition, sent with the GS $ command.
     /// </summary>
     public static void SetAbsolutePosition(List<Byte> commands, int number)
     {

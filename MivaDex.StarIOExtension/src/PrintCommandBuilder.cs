@@ -11,13 +11,13 @@ internal class PrintCommandBuilder : CommandBuilderBase
 	/// True only between BeginPageMode and EndPageMode. It decides which raster encoding
 	/// AppendBitmap uses.
 	/// </summary>
-	bool convert;
+	bool pageMode;
 
 	public override void BeginDocument()
 	{
 		// A reset also leaves page mode, so the flag is cleared to match.
 		DocumentCommands.WriteReset(CommandBytes);
-		convert = false;
+		pageMode = false;
 	}
 
 	public override void EndDocument()
@@ -30,7 +30,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 		InitializationCommands.WriteInitialize(CommandBytes, type);
 		// Initialization likewise drops out of page mode, so the raster encoding returns to the
 		// standard form.
-		convert = false;
+		pageMode = false;
 	}
 
 	public override void Append(byte data)
@@ -182,7 +182,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 	/// </summary>
 	internal override void AppendBitmap(MonochromeRasterizer converter, int position, bool absolutePosition, bool compression)
 	{
-		if (!convert)
+		if (!pageMode)
 		{
 			RasterEncoder.WriteRasterBlocksCompressed(CommandBytes, converter, position, absolutePosition, compression);
 		}
@@ -204,19 +204,19 @@ internal class PrintCommandBuilder : CommandBuilderBase
 	public override void BeginPageMode(Rectangle rectangle, BitmapConverterRotation rotation)
 	{
 		RasterRectCommands.SendRotatedRasterRect(CommandBytes, rectangle, rotation);
-		convert = true;
+		pageMode = true;
 	}
 
 	public override void EndPageMode()
 	{
 		// Leaves page mode. Bitmaps appended after this return to block encoding.
 		ControlCommands.SendModeSeven(CommandBytes);
-		convert = false;
+		pageMode = false;
 	}
 
 	public override void AppendPageModeVerticalAbsolutePosition(int position)
 	{
-		PositionCommands2.SetRasterWidth(CommandBytes, position);
+		PositionCommands2.SetVerticalPosition(CommandBytes, position);
 	}
 
 	public override void AppendPageModeRotation(BitmapConverterRotation rotation)

@@ -199,7 +199,7 @@ internal class ReducedCommandBuilder : CommandBuilderBase
 
 	public override void AppendPageModeVerticalAbsolutePosition(int position)
 	{
-		PositionCommands2.NoOpRasterWidth(CommandBytes, position);
+		PositionCommands2.NoOpVerticalPosition(CommandBytes, position);
 	}
 
 	public override void AppendPageModeRotation(BitmapConverterRotation rotation)
