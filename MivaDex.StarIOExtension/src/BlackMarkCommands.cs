@@ -16,16 +16,16 @@ class BlackMarkCommands
         // Parse Black Mark Settings
         switch (blackMarkTypeLabelRollBack) {
             case BlackMarkType.Invalid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x30 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x30 });
                 break;
             case BlackMarkType.Valid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x31 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x31 });
                 break;
             case BlackMarkType.ValidWithDetection:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x32 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x32 });
                 break;
             default:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x30 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x30 });
                 break;
         }
     }
@@ -37,20 +37,20 @@ class BlackMarkCommands
     public static void AppendBlackMarkSettings(List<byte> commands, BlackMarkType blackMarkTypeLabelRollBack) {
         switch (blackMarkTypeLabelRollBack) {
             case BlackMarkType.Invalid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x7A, (byte)0x00 });
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x00, (byte)0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x7A, 0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x00, 0x00 });
                 break;
             case BlackMarkType.Valid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x7A, (byte)0x01 });
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x01, (byte)0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x7A, 0x01 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x01, 0x00 });
                 break;
             case BlackMarkType.ValidWithDetection:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x7A, (byte)0x02 });
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x02, (byte)0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x7A, 0x02 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x02, 0x00 });
                 break;
             default:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x7A, (byte)0x00 });
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x00, (byte)0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x7A, 0x00 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x00, 0x00 });
                 break;
         }
     }
@@ -63,16 +63,16 @@ class BlackMarkCommands
         // Parse Black Mark Settings
         switch (blackMarkTypeLabelRollBack) {
             case BlackMarkType.Invalid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x30 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x30 });
                 break;
             case BlackMarkType.Valid:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x31 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x31 });
                 break;
             case BlackMarkType.ValidWithDetection:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x32 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x32 });
                 break;
             default:
-                commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)CommandBytes.RecordSeparatorByte, (byte)0x6D, (byte)0x30 });
+                commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.RecordSeparatorByte, 0x6D, 0x30 });
                 break;
         }
     }

@@ -16,7 +16,7 @@ class CharacterSpacingCommands
         int yotei = ((line >= 7) ? 7 : line);
         int value = yotei * 2;
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x20, (byte)yotei, (byte)CommandBytes.EscapeByte, (byte)0x73, (byte)0x00, (byte)value, (byte)CommandBytes.EscapeByte, (byte)0x74, (byte)0x00, (byte)yotei });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x20, (byte)yotei, CommandBytes.EscapeByte, 0x73, 0x00, (byte)value, CommandBytes.EscapeByte, 0x74, 0x00, (byte)yotei });
     }
 
     public static void AppendCharacterSpacingNoop(List<byte> commands, int line)
@@ -37,7 +37,7 @@ class CharacterSpacingCommands
 
         int yotei = ((line >= 7) ? 7 : line);
         int value = yotei * 2;
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x20, (byte)yotei, (byte)CommandBytes.FileSeparatorByte, (byte)0x53, (byte)0x00, (byte)value });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x20, (byte)yotei, CommandBytes.FileSeparatorByte, 0x53, 0x00, (byte)value });
     }
 
     /// <summary>
@@ -53,6 +53,6 @@ class CharacterSpacingCommands
         int yotei = ((line >= 7) ? 7 : line);
         int value = 4 + (yotei * 2);
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x20, (byte)yotei, (byte)CommandBytes.EscapeByte, (byte)0x73, (byte)0x00, (byte)value, (byte)CommandBytes.EscapeByte, (byte)0x74, (byte)0x00, (byte)(value / 2) });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x20, (byte)yotei, CommandBytes.EscapeByte, 0x73, 0x00, (byte)value, CommandBytes.EscapeByte, 0x74, 0x00, (byte)(value / 2) });
     }
 }

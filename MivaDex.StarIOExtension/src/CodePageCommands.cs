@@ -56,7 +56,7 @@ class CodePageCommands
             {CodePageType.Blank, 255}
         };
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x1d, (byte)0x74, data[codePageType] });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, 0x74, data[codePageType] });
     }
 
     public static void AppendCodePageNoop(List<byte> commands, CodePageType codePageType)
@@ -116,7 +116,7 @@ class CodePageCommands
             {CodePageType.Blank, 255}
         };
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x74, data[codePageType] });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x74, data[codePageType] });
     }
 
     /// <summary>
@@ -171,7 +171,7 @@ class CodePageCommands
             {CodePageType.Blank, 0}
         };
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x74, data[codePageType] });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x74, data[codePageType] });
     }
 
     /// <summary>
@@ -226,6 +226,6 @@ class CodePageCommands
             {CodePageType.Blank, 0}
         };
 
-        commands.AddRange(new byte[] { (byte)CommandBytes.EscapeByte, (byte)0x1d, (byte)0x74, data[codePageType] });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, 0x74, data[codePageType] });
     }
 }

@@ -36,7 +36,7 @@ class DisplayCommandBuilder : IDisplayCommandBuilder
             // fit in these two bytes.
             byte lengthLow = (byte)(commandLength % 256);
             byte lengthHigh = (byte)(commandLength / 256);
-            passThroughCommands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, (byte)'B', (byte)'@', (byte)lengthLow, (byte)lengthHigh });
+            passThroughCommands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, (byte)'B', (byte)'@', lengthLow, lengthHigh });
             passThroughCommands.AddRange(this.Commands);
             return passThroughCommands.ToArray();
         }
@@ -256,7 +256,7 @@ class DisplayCommandBuilder : IDisplayCommandBuilder
                 break;
         }
 
-        Append(new byte[] { 0x1B, (byte)'\\', (byte)'?', (byte)'L', (byte)'D', (byte)byteMode, 0x03 });
+        Append(new byte[] { 0x1B, (byte)'\\', (byte)'?', (byte)'L', (byte)'D', byteMode, 0x03 });
     }
 
     /// <summary>

@@ -131,7 +131,7 @@ abstract class MelodyCommandBuilder : IMelodySpeakerCommandBuilder
     {
         foreach (var data in command)
         {
-            byte index = (byte)data;
+            byte index = data;
             if (_enableQIETable.ContainsKey(index))
             {
                 var replaceBytes = _enableQIETable[index];
@@ -149,7 +149,7 @@ abstract class MelodyCommandBuilder : IMelodySpeakerCommandBuilder
     {
         foreach (var data in command)
         {
-            byte index = (byte)data;
+            byte index = data;
             if (_soundIndexToFormatIndex.ContainsKey(index))
             {
                 var replaceByte = _soundIndexToFormatIndex[index];

@@ -253,7 +253,7 @@ static class TextCommands
             heightMagnification = 0;
         }
         
-        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x78, (byte)heightMagnification });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x78, heightMagnification });
     }
 }
 
