@@ -123,20 +123,20 @@ internal class HorizontalTabCommands
 
 		foreach (var value in positions)
 		{
-			int index = value;
+			int position = value;
 
-			if (index < 1)
+			if (position < 1)
 			{
-				index = 1;
+				position = 1;
 			}
-			else if (255 < index)
+			else if (255 < position)
 			{
-				index = 255;
+				position = 255;
 			}
 
-			if (!sub.Contains(index))
+			if (!sub.Contains(position))
 			{
-				sub.Add(index);
+				sub.Add(position);
 			}
 		}
 
@@ -150,13 +150,13 @@ internal class HorizontalTabCommands
 			sub.RemoveRange(maximum, count);
 		}
 
-		List<byte> array = new List<byte>();
+		List<byte> bytes = new List<byte>();
 
 		foreach (int i in sub)
 		{
-			array.Add((byte)i);
+			bytes.Add((byte)i);
 		}
 
-		return array.ToArray();
+		return bytes.ToArray();
 	}
 }

@@ -19,7 +19,7 @@ class MonochromeRasterizer
     /// Copies the source bitmap before rotating, so the caller's image is never rotated or resized
     /// in place.
     /// </summary>
-    public MonochromeRasterizer(System.Drawing.Bitmap image, bool monochrome, int width, bool scale, BitmapConverterRotation rotation)
+    public MonochromeRasterizer(System.Drawing.Bitmap image, bool diffusion, int width, bool scale, BitmapConverterRotation rotation)
     {
         System.Drawing.Bitmap bitmapImage = new System.Drawing.Bitmap(image);
 
@@ -53,7 +53,7 @@ class MonochromeRasterizer
         this.Height = imageHeight;
         this.Width = width;
 
-        if (monochrome)
+        if (diffusion)
         {
             DitherFS();
         }

@@ -20,9 +20,9 @@ class PayloadResponseParser : FramedResponseParser
         // array on a new instance.
         if (PayloadLength == 0) { return ParseResult.Success; }
 
-        byte[] _tmp = new byte[PayloadLength];
-        System.Array.Copy(response, PayloadOffset, _tmp, 0, PayloadLength);
-        Payload = _tmp;
+        byte[] payload = new byte[PayloadLength];
+        System.Array.Copy(response, PayloadOffset, payload, 0, PayloadLength);
+        Payload = payload;
 
         return ParseResult.Success;
     }

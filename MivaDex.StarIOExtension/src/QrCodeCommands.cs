@@ -181,12 +181,12 @@ internal class QrCodeCommands
 		// This dialect has no model byte, so model is ignored.
 		byteList.AddRange(new byte[] { CommandBytes.GroupSeparatorByte, (byte)'Z', (byte)0x02 });
 
-		int ecc_len = data.Length;
+		int length = data.Length;
 		// Length goes low byte then high byte; 513 gives 1 then 2.
-		int eccLen = ecc_len % 256;
-		int eccLenUp = ecc_len / 256;
+		int dataL = length % 256;
+		int dataH = length / 256;
 
-		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'Z', (byte)0x00, dictionary[level], (byte)cell, (byte)eccLen, (byte)eccLenUp });
+		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'Z', (byte)0x00, dictionary[level], (byte)cell, (byte)dataL, (byte)dataH });
 
 		byteList.AddRange(data);
 

@@ -104,16 +104,16 @@ namespace MivaDex.StarIOExtension
         {
             var printQueues = new List<PrintQueue>();
 
-            var portAscendFormatType = PrintPortHelper.ParsePortType(portName);
+            var portType = PrintPortHelper.ParsePortType(portName);
             // Unspecified and unrecognised ports never match any queue, so the monitor sees zero
             // jobs.
-            if (portAscendFormatType == PrintPortHelper.PortType.Other
-                || portAscendFormatType == PrintPortHelper.PortType.Unspecified)
+            if (portType == PrintPortHelper.PortType.Other
+                || portType == PrintPortHelper.PortType.Unspecified)
             {
                 return printQueues.ToArray();
             }
 
-            var portIdentifier = PrintPortHelper.ExtractPortAddress(portAscendFormatType, portName);
+            var portIdentifier = PrintPortHelper.ExtractPortAddress(portType, portName);
             if (portIdentifier == null)
             {
                 return printQueues.ToArray();
@@ -125,7 +125,7 @@ namespace MivaDex.StarIOExtension
                 printServer = new PrintServer();
 
                 // If there is a PrintQueue that matches with the port name, it is returned.
-                if (portAscendFormatType == PrintPortHelper.PortType.Usb)
+                if (portType == PrintPortHelper.PortType.Usb)
                 {
                     return new PrintQueue[] { printServer.GetPrintQueue(portIdentifier) };
                 }
