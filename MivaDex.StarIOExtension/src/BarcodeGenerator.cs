@@ -157,7 +157,7 @@ internal static class BarcodeGenerator
                                             MivaDex.StarIOExtension.QrCodeLevel level, int cell)
     {
         // Returns null if the native encoder reports failure.
-        return getImageFromImageData(generate(data, model, level, cell));
+        return getQrCodeImage(generate(data, model, level, cell));
     }
 
     public static Bitmap CreatePdf417Bitmap(byte[] data, 
@@ -165,7 +165,7 @@ internal static class BarcodeGenerator
                                             MivaDex.StarIOExtension.Pdf417Level level, 
                                             int rows, int columns)
     {
-        return getImageFromImageData2(generatePdf417(data, xSize, ySize, level, rows, columns));
+        return getPdf417Image(generatePdf417(data, xSize, ySize, level, rows, columns));
     }
 
     private static QrCodeData generate(byte[] data, 
@@ -189,7 +189,7 @@ internal static class BarcodeGenerator
         return param;
     }
 
-    private static Bitmap getImageFromImageData(QrCodeData param)
+    private static Bitmap getQrCodeImage(QrCodeData param)
     {
         Boolean isCreateImage = TryGenerateQrCode(ref param);   
         if (isCreateImage)      
@@ -255,40 +255,40 @@ internal static class BarcodeGenerator
         pdf417LevelMap.Add(MivaDex.StarIOExtension.Pdf417Level.ECC7, 7);
         pdf417LevelMap.Add(MivaDex.StarIOExtension.Pdf417Level.ECC8, 8);
 
-        var param2 = new Pdf417CodeData();
+        var param = new Pdf417CodeData();
 
-        InitializePdf417Data(ref param2);
+        InitializePdf417Data(ref param);
 
-        param2.Flags = 0;
-        param2.InputWidth = (ushort)xSize;
-        param2.InputHeight = (ushort)ySize;
-        param2.SecurityLevel = pdf417LevelMap[level];
+        param.Flags = 0;
+        param.InputWidth = (ushort)xSize;
+        param.InputHeight = (ushort)ySize;
+        param.SecurityLevel = pdf417LevelMap[level];
         // Columns is given rows and Rows is given columns, as the code stands. Columns is also
         // used as the scale factor when the image is resized.
-        param2.Columns = (byte)rows;
-        param2.Rows = (byte)columns;
+        param.Columns = (byte)rows;
+        param.Rows = (byte)columns;
 
         // Data longer than Pdf417BufferSize (1024) makes CopyTo throw.
-        data.CopyTo(param2.DataBuffer, 0);
-        param2.DataLength = (ushort)data.Length;
+        data.CopyTo(param.DataBuffer, 0);
+        param.DataLength = (ushort)data.Length;
 
-        return param2;
+        return param;
     }
 
-    private static Bitmap getImageFromImageData2(Pdf417CodeData param2)
+    private static Bitmap getPdf417Image(Pdf417CodeData param)
     {
-        var isCreateImage = TryGeneratePdf417(ref param2);         
+        var isCreateImage = TryGeneratePdf417(ref param);         
         if (isCreateImage)     
         {
-            Bitmap bitmap = new Bitmap(param2.Width, param2.Height);
-            for (int y = 0; y < param2.Height; y++)              
+            Bitmap bitmap = new Bitmap(param.Width, param.Height);
+            for (int y = 0; y < param.Height; y++)              
             {
                 // Fixed stride of 74 bytes per row. 47360 / 74 = 640 rows, which matches the
                 // ModuleBits size.
                 int offset = y * 74;
-                for (int x = 0; x < param2.Width; x++)         
+                for (int x = 0; x < param.Width; x++)         
                 {
-                    int pixel = param2.ModuleBits[offset + x / 8] & (0x80 >> (x % 8));
+                    int pixel = param.ModuleBits[offset + x / 8] & (0x80 >> (x % 8));
 
                     if (pixel != 0)
                     {
@@ -297,8 +297,8 @@ internal static class BarcodeGenerator
                 }    
             }
 
-            int widthSize = param2.Width * param2.Columns;
-            int heightSize = param2.Height * param2.Columns;
+            int widthSize = param.Width * param.Columns;
+            int heightSize = param.Height * param.Columns;
 
             Bitmap resizeImage = new Bitmap(widthSize, heightSize);
             Graphics g = Graphics.FromImage(resizeImage);
@@ -387,25 +387,25 @@ internal static class BarcodeGenerator
         return result;
     }
 
-    private static void InitializePdf417Data(ref Pdf417CodeData param2)
+    private static void InitializePdf417Data(ref Pdf417CodeData param)
     {
-        IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(param2));
+        IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(param));
 
         InitializePdf417(pointer);
-        param2 = (Pdf417CodeData)Marshal.PtrToStructure(pointer, param2.GetType());
+        param = (Pdf417CodeData)Marshal.PtrToStructure(pointer, param.GetType());
 
         Marshal.FreeCoTaskMem(pointer);
     }
 
-    private static bool TryGeneratePdf417(ref Pdf417CodeData param2)
+    private static bool TryGeneratePdf417(ref Pdf417CodeData param)
     {
         bool result = false;
-        IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(param2));
+        IntPtr pointer = Marshal.AllocCoTaskMem(Marshal.SizeOf(param));
 
-        Marshal.StructureToPtr(param2, pointer, true);
+        Marshal.StructureToPtr(param, pointer, true);
         if (GeneratePdf417(pointer) != 0)
         {
-            param2 = (Pdf417CodeData)Marshal.PtrToStructure(pointer, param2.GetType());
+            param = (Pdf417CodeData)Marshal.PtrToStructure(pointer, param.GetType());
             result = true;
         }
 
