@@ -10,43 +10,43 @@ internal class CommandBytes
     /// <summary>
     /// STX
     /// </summary>
-    public static readonly byte TwoByte = 0x02;
+    public static readonly byte StartOfTextByte = 0x02;
     /// <summary>
     /// SOH
     /// </summary>
-    public static readonly byte OneByte = 0x01;
+    public static readonly byte StartOfHeadingByte = 0x01;
     /// <summary>
     /// NUL
     /// </summary>
-    public static readonly byte ZeroByte = 0x00;
+    public static readonly byte NullByte = 0x00;
     /// <summary>
     /// ETX
     /// </summary>
-    public static readonly byte ThreeByte = 0x03;
+    public static readonly byte EndOfTextByte = 0x03;
     /// <summary>
     /// EOT
     /// </summary>
-    public static readonly byte FourByte = 0x04;
+    public static readonly byte EndOfTransmissionByte = 0x04;
     /// <summary>
     /// ENQ
     /// </summary>
-    public static readonly byte FiveByte = 0x05;
+    public static readonly byte EnquiryByte = 0x05;
     /// <summary>
     /// ACK
     /// </summary>
-    public static readonly byte SixByte = 0x06;
+    public static readonly byte AcknowledgeByte = 0x06;
     /// <summary>
     /// BEL
     /// </summary>
-    public static readonly byte SevenByte = 0x07;
+    public static readonly byte BellByte = 0x07;
     /// <summary>
     /// BS
     /// </summary>
-    public static readonly byte EightByte = 0x08;
+    public static readonly byte BackspaceByte = 0x08;
     /// <summary>
     /// HT
     /// </summary>
-    public static readonly byte NineByte = 0x09;
+    public static readonly byte HorizontalTabByte = 0x09;
     /// <summary>
     /// LF
     /// </summary>
@@ -54,7 +54,7 @@ internal class CommandBytes
     /// <summary>
     /// VT
     /// </summary>
-    public static readonly byte ElevenByte = 0x0B;
+    public static readonly byte VerticalTabByte = 0x0B;
     /// <summary>
     /// FF
     /// </summary>
@@ -66,55 +66,55 @@ internal class CommandBytes
     /// <summary>
     /// SO
     /// </summary>
-    public static readonly byte FourteenByte = 0x0E;
+    public static readonly byte ShiftOutByte = 0x0E;
     /// <summary>
     /// SI
     /// </summary>
-    public static readonly byte FifteenByte = 0x0F;
+    public static readonly byte ShiftInByte = 0x0F;
     /// <summary>
     /// DLE
     /// </summary>
-    public static readonly byte SixteenByte = 0x10;
+    public static readonly byte DataLinkEscapeByte = 0x10;
     /// <summary>
     /// DC1
     /// </summary>
-    public static readonly byte SeventeenByte = 0x11;
+    public static readonly byte DeviceControl1Byte = 0x11;
     /// <summary>
     /// DC2
     /// </summary>
-    public static readonly byte EighteenByte = 0x12;
+    public static readonly byte DeviceControl2Byte = 0x12;
     /// <summary>
     /// DC3
     /// </summary>
-    public static readonly byte NineteenByte = 0x13;
+    public static readonly byte DeviceControl3Byte = 0x13;
     /// <summary>
     /// DC4
     /// </summary>
-    public static readonly byte TwentyByte = 0x14;
+    public static readonly byte DeviceControl4Byte = 0x14;
     /// <summary>
     /// NAK
     /// </summary>
-    public static readonly byte TwentyOneByte = 0x15;
+    public static readonly byte NegativeAcknowledgeByte = 0x15;
     /// <summary>
     /// SYN
     /// </summary>
-    public static readonly byte TwentyTwoByte = 0x16;
+    public static readonly byte SynchronousIdleByte = 0x16;
     /// <summary>
     /// ETB
     /// </summary>
-    public static readonly byte TwentyThreeByte = 0x17;
+    public static readonly byte EndOfTransmissionBlockByte = 0x17;
     /// <summary>
     /// CAN
     /// </summary>
-    public static readonly byte TwentyFourByte = 0x18;
+    public static readonly byte CancelByte = 0x18;
     /// <summary>
     /// EM
     /// </summary>
-    public static readonly byte TwentyFiveByte = 0x19;
+    public static readonly byte EndOfMediumByte = 0x19;
     /// <summary>
     /// SUB
     /// </summary>
-    public static readonly byte TwentySixByte = 0x1A;
+    public static readonly byte SubstituteByte = 0x1A;
     /// <summary>
     /// ESC
     /// </summary>

@@ -31,10 +31,10 @@ internal class CutPaperCommands
     public static void WriteCutPaperWithFeed(List<byte> commands, CutPaperAction action)
     {
         Dictionary<CutPaperAction, byte[]> actions = new Dictionary<CutPaperAction, byte[]>();
-        actions.Add(CutPaperAction.FullCut, new byte[] { 0x38, CommandBytes.ZeroByte });
-        actions.Add(CutPaperAction.PartialCut, new byte[] { 0x31, 0x32, CommandBytes.ZeroByte });
-        actions.Add(CutPaperAction.FullCutWithFeed, new byte[] { 0x39, CommandBytes.ZeroByte });
-        actions.Add(CutPaperAction.PartialCutWithFeed, new byte[] { 0x31, 0x33, CommandBytes.ZeroByte });
+        actions.Add(CutPaperAction.FullCut, new byte[] { 0x38, CommandBytes.NullByte });
+        actions.Add(CutPaperAction.PartialCut, new byte[] { 0x31, 0x32, CommandBytes.NullByte });
+        actions.Add(CutPaperAction.FullCutWithFeed, new byte[] { 0x39, CommandBytes.NullByte });
+        actions.Add(CutPaperAction.PartialCutWithFeed, new byte[] { 0x31, 0x33, CommandBytes.NullByte });
 
         // The partial-cut suffixes are two ASCII digits ("12", "13") and the full-cut suffixes are
         // one digit ("8", "9"), so the suffix length varies by action.
@@ -42,12 +42,12 @@ internal class CutPaperCommands
         commands.AddRange(actions[action]);
         // The first trailer ends in EM (0x19) and the second in NUL. The two trailers differ only
         // in that last byte.
-        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.FormFeedByte, CommandBytes.TwentyFiveByte});
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.FormFeedByte, CommandBytes.EndOfMediumByte});
 
         commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x2A, 0x72, 0x46});
         commands.AddRange(actions[action]);
 
-        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.FormFeedByte, CommandBytes.ZeroByte});
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.FormFeedByte, CommandBytes.NullByte});
     }
     /// <summary>
     /// GS V form: LF, GS, 0x56, the action byte, then a zero byte. The with-feed actions map to

@@ -17,7 +17,7 @@ internal class DocumentCommands
     /// </summary>
     public static void WriteInitializeStatus(List<byte> commands)
     {
-        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x2A, 0x72, 0x41, CommandBytes.EscapeByte, 0x2A, 0x72, 0x50, 0x30, CommandBytes.ZeroByte, CommandBytes.EscapeByte, 0x2A, 0x72, 0x45, 0x31, CommandBytes.ZeroByte });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x2A, 0x72, 0x41, CommandBytes.EscapeByte, 0x2A, 0x72, 0x50, 0x30, CommandBytes.NullByte, CommandBytes.EscapeByte, 0x2A, 0x72, 0x45, 0x31, CommandBytes.NullByte });
     }
     /// <summary>
     /// Emits ESC @ first, so that the GS P and FS C settings written after it are not cleared by

@@ -42,6 +42,6 @@ class HoldPrintCommands
         };
 
         // The command is four bytes, the last being the mapped hold mode.
-        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.TwentyTwoByte, CommandBytes.NineteenByte, dic[hold] });
+        commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.SynchronousIdleByte, CommandBytes.DeviceControl3Byte, dic[hold] });
     }
 }

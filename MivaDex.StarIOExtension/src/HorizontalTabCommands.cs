@@ -18,14 +18,14 @@ internal class HorizontalTabCommands
 		// away and so sets no stops.
 		if (data == null)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
 
 		if (data.Length == 0)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
@@ -43,7 +43,7 @@ internal class HorizontalTabCommands
 		commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D' });
 		commands.AddRange(sub);
 		// The NUL byte ends the list of tab positions.
-		commands.Add(CommandBytes.ZeroByte);
+		commands.Add(CommandBytes.NullByte);
 	}
 
 	public static void WriteHorizontalTabsLegacy(List<byte> commands, int[] data)
@@ -55,14 +55,14 @@ internal class HorizontalTabCommands
 	{
 		if (data == null)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
 
 		if (data.Length == 0)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
@@ -76,7 +76,7 @@ internal class HorizontalTabCommands
 
 		commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D' });
 		commands.AddRange(sub);
-		commands.Add(CommandBytes.ZeroByte);
+		commands.Add(CommandBytes.NullByte);
 	}
 
 	public static void WriteHorizontalTabsReserved(List<byte> commands, int[] data)
@@ -88,14 +88,14 @@ internal class HorizontalTabCommands
 	{
 		if (data == null)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
 
 		if (data.Length == 0)
 		{
-			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.ZeroByte });
+			commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D', CommandBytes.NullByte });
 
 			return;
 		}
@@ -109,7 +109,7 @@ internal class HorizontalTabCommands
 
 		commands.AddRange(new byte[] { CommandBytes.EscapeByte, (byte)'D' });
 		commands.AddRange(sub);
-		commands.Add(CommandBytes.ZeroByte);
+		commands.Add(CommandBytes.NullByte);
 	}
 
 	/// <summary>

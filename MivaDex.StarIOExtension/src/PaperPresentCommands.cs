@@ -50,7 +50,7 @@ internal class PaperPresentCommands
 			{ PaperPresentStatusType.Default, 255 }
 		};
 
-		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.TwentyTwoByte, CommandBytes.TwentyByte, codes[type] });
+		commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.SynchronousIdleByte, CommandBytes.DeviceControl4Byte, codes[type] });
 	}
 
 }

@@ -24,11 +24,11 @@ internal class PeripheralCommands
 		}
 
 		Dictionary<PeripheralChannel, byte> dictionary = new Dictionary<PeripheralChannel, byte>();
-		dictionary.Add(PeripheralChannel.No1, CommandBytes.SevenByte);
-		dictionary.Add(PeripheralChannel.No2, CommandBytes.TwentySixByte);
+		dictionary.Add(PeripheralChannel.No1, CommandBytes.BellByte);
+		dictionary.Add(PeripheralChannel.No2, CommandBytes.SubstituteByte);
 
 		// The clamped time is sent twice, as the on and off halves of the pulse.
-		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.SevenByte, (byte)time, (byte)time });
+		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.BellByte, (byte)time, (byte)time });
 		// Channel is looked up after the fixed bytes are queued, so a channel outside No1 and No2
 		// throws with the first four bytes already in byteList.
 		byteList.Add(dictionary[channel]);
@@ -41,7 +41,7 @@ internal class PeripheralCommands
 		dictionary.Add(PeripheralChannel.No2, 50);
 
 		// The time argument is never read; only the channel picks the signal byte.
-		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, 0x2a, 0x72, 0x44, dictionary[channel], CommandBytes.ZeroByte });
+		byteList.AddRange(new byte[] { CommandBytes.EscapeByte, 0x2a, 0x72, 0x44, dictionary[channel], CommandBytes.NullByte });
 	}
 
 	public static void WritePeripheralPulse(List<byte> byteList, PeripheralChannel channel, int time)

@@ -22,15 +22,15 @@ internal class SoundCommands
 		delayTime = PrintPortHelper.Clamp(delayTime, 0, 255);
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.TwentyFiveByte,
-			CommandBytes.SeventeenByte,
+			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.EndOfMediumByte,
+			CommandBytes.DeviceControl1Byte,
 			dictionary[channel], (byte)driverTime, (byte)delayTime
 		});
 
 		// The trailing zero byte is sent with every repeat command.
 		byteList.AddRange(new byte[] {
-			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.TwentyFiveByte,
-			CommandBytes.EighteenByte,
+			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.EndOfMediumByte,
+			CommandBytes.DeviceControl2Byte,
 			dictionary[channel], (byte)repeat, (byte)0x00
 		});
 	}
@@ -56,14 +56,14 @@ internal class SoundCommands
 		delayTime = PrintPortHelper.Clamp(delayTime, 0, 255);
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.TwentyFiveByte,
-			CommandBytes.SeventeenByte,
+			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.EndOfMediumByte,
+			CommandBytes.DeviceControl1Byte,
 			dictionary[channel], (byte)driverTime, (byte)delayTime
 		});
 
 		byteList.AddRange(new byte[] {
-			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.TwentyFiveByte,
-			CommandBytes.EighteenByte,
+			CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, CommandBytes.EndOfMediumByte,
+			CommandBytes.DeviceControl2Byte,
 			dictionary[channel], (byte)repeat, (byte)0x00
 		});
 	}

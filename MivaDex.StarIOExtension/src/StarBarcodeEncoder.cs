@@ -398,7 +398,7 @@ internal class StarBarcodeEncoder
 
         // The text rows sit between two commands that differ only in their fifth byte. The closing
         // one always follows the last row.
-        command.AddRange(new byte[] { 0x1b, 0x2a, 0x72, 0x59, 0x32, CommandBytes.ZeroByte });
+        command.AddRange(new byte[] { 0x1b, 0x2a, 0x72, 0x59, 0x32, CommandBytes.NullByte });
 
         int index = 0;
 
@@ -412,7 +412,7 @@ internal class StarBarcodeEncoder
             index++;
         }
 
-        command.AddRange(new byte[] { 0x1b, 0x2a, 0x72, 0x59, 0x38, CommandBytes.ZeroByte });
+        command.AddRange(new byte[] { 0x1b, 0x2a, 0x72, 0x59, 0x38, CommandBytes.NullByte });
     }
 
     /// <summary>
