@@ -325,8 +325,7 @@ internal class BarcodeEncoder : BarcodeBlockSet
     protected override string ToCodeString(byte[] data)
     {
         var sb = new StringBuilder();
-        byte[] temp = data;
-        foreach (var t in temp)
+        foreach (var t in data)
         {
             // Any byte above 106 makes the whole result null rather than skipping that symbol.
             if (codeInfoDict.ContainsKey(t))
@@ -463,8 +462,7 @@ internal class BarcodeEncoder : BarcodeBlockSet
 
     static Boolean isSpecifyOneShotCharacter(byte dataCode)
     {
-        bool result = Array.IndexOf(new byte[9] { (byte)'1', (byte)'2', (byte)'3', (byte)'4', (byte)'A', (byte)'B', (byte)'C', (byte)'S', (byte)'{' }, dataCode) != -1;
-        return result;
+        return Array.IndexOf(new byte[9] { (byte)'1', (byte)'2', (byte)'3', (byte)'4', (byte)'A', (byte)'B', (byte)'C', (byte)'S', (byte)'{' }, dataCode) != -1;
     }
 
     /// <summary>

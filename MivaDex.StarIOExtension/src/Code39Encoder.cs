@@ -106,8 +106,7 @@ class Code39Encoder : BarcodeBlockSet
 		List<byte> destination = new List<byte> ();
 
 		foreach (byte data in source) {
-			byte[] temp = Code39ExtModification (data);
-			destination.AddRange (temp);
+			destination.AddRange (Code39ExtModification (data));
 		}
 
 		return destination.ToArray ();

@@ -198,8 +198,7 @@ abstract class MelodyCommandBuilder : IMelodySpeakerCommandBuilder
 
         for (int index = 0; index < modeStrings.Length; index++)
         {
-            string str = modeStrings[index];
-            builder.Append(str);
+            builder.Append(modeStrings[index]);
             if (index != modeStrings.Length - 1)
             {
                 builder.Append(ResourceStrings.Lookup(13870));

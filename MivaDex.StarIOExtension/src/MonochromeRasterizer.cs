@@ -128,8 +128,7 @@ class MonochromeRasterizer
     /// </summary>
     public bool IsDarkPixel(int intX, int intY)
     {
-        Color[,] colorArray = this.Pixels;
-        Color col = colorArray[intX, intY];
+        Color col = this.Pixels[intX, intY];
 
         if (col.A == 0)
             return false;
