@@ -53,22 +53,22 @@ class DisplayCommandBuilder : IDisplayCommandBuilder
 
     public void AppendBackSpace()
     {
-        Append(0x08);
+        Append(CommandBytes.BackspaceByte);
     }
 
     public void AppendHorizontalTab()
     {
-        Append(0x09);
+        Append(CommandBytes.HorizontalTabByte);
     }
 
     public void AppendLineFeed()
     {
-        Append(0x0A);
+        Append(CommandBytes.LineFeedByte);
     }
 
     public void AppendCarriageReturn()
     {
-        Append(0x0D);
+        Append(CommandBytes.CarriageReturnByte);
     }
 
     /// <summary>

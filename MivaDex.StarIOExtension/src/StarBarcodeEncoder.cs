@@ -305,7 +305,7 @@ internal class StarBarcodeEncoder
         }
         
         // The closing 0x1e byte is added whether or not the barcode bytes were written.
-        command.Add(0x1e);
+        command.Add(CommandBytes.RecordSeparatorByte);
     }
 
     private static void AppendEscPosCommand(List<byte> command, byte[] data, BarcodeSymbology symbology, BarcodeWidth width, int height, bool hri)
@@ -352,7 +352,7 @@ internal class StarBarcodeEncoder
         if (mobile)
         {
             // Only the mobile dialect ends with a line feed after the data.
-            command.Add(0x0a);
+            command.Add(CommandBytes.LineFeedByte);
         }
     }
 
