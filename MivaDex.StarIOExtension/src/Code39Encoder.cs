@@ -21,7 +21,7 @@ class Code39Encoder : BarcodeBlockSet
 		}
 	}
 
-	static Dictionary<BarcodeWidth, int> dictionaryMode1
+	static Dictionary<BarcodeWidth, int> dictionaryWideBarWidth
 	{
 		get {
 			return new Dictionary<BarcodeWidth, int>() {
@@ -31,7 +31,7 @@ class Code39Encoder : BarcodeBlockSet
 		}
 	}
 
-	static Dictionary<BarcodeWidth, int> dictionaryMode2
+	static Dictionary<BarcodeWidth, int> dictionaryNarrowBarWidth
 	{
 		get {
 			return new Dictionary<BarcodeWidth, int>() {
@@ -78,17 +78,17 @@ class Code39Encoder : BarcodeBlockSet
 	}
 
 	/// <summary>
-	/// Wide widths come from dictionaryMode1, e.g. Mode2 gives 9, three times its narrow width of
+	/// Wide widths come from dictionaryWideBarWidth, e.g. Mode2 gives 9, three times its narrow width of
 	/// 3.
 	/// </summary>
 	protected override int GetWideBarWidth (BarcodeWidth barcodeWidth)
 	{
-		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryMode1);
+		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryWideBarWidth);
 	}
 
 	protected override int GetNarrowBarWidth (BarcodeWidth barcodeWidth)
 	{
-		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryMode2);
+		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryNarrowBarWidth);
 	}
 
 	protected override int[] ToBarPattern (byte[] characters)

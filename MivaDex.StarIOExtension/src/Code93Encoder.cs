@@ -18,7 +18,7 @@ class Code93Encoder : BarcodeBlockSet
 		}
 	}
 
-	static Dictionary<BarcodeWidth, int> dictionaryMode1
+	static Dictionary<BarcodeWidth, int> dictionaryModuleWidth
 	{
 		get {
 			return new Dictionary<BarcodeWidth, int>() {
@@ -122,7 +122,7 @@ class Code93Encoder : BarcodeBlockSet
 
 	protected override int GetModuleWidth (BarcodeWidth barcodeWidth)
 	{
-		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryMode1);
+		return GetValueWithBarcodeWidth (barcodeWidth, dictionaryModuleWidth);
 	}
 	#endregion
 

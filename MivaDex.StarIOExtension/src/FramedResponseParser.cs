@@ -7,14 +7,14 @@ using MivaDex.StarIOExtension;
 class FramedResponseParser : IResponseParser, IPeripheralCommandParser
 {
     protected static readonly int HeaderLength = 6;
-    private byte[] _response = new byte[0];
+    private byte[] _payload = new byte[0];
     private int _payloadOffset = 0;
     private int _payloadLength = 0;
 
     public byte[] Payload
     {
-        get { return _response; }
-        protected set { _response = value; }
+        get { return _payload; }
+        protected set { _payload = value; }
     }
 
     protected int PayloadOffset

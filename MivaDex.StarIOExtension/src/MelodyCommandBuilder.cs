@@ -13,7 +13,7 @@ abstract class MelodyCommandBuilder : IMelodySpeakerCommandBuilder
     /// <summary>
     /// Each get builds a new dictionary, so lookups allocate on every access.
     /// </summary>
-    private static Dictionary<byte, byte[]> _enableQIETable
+    private static Dictionary<byte, byte[]> _soundSequenceTable
     {
         get
         {
@@ -132,9 +132,9 @@ abstract class MelodyCommandBuilder : IMelodySpeakerCommandBuilder
         foreach (var data in command)
         {
             byte index = data;
-            if (_enableQIETable.ContainsKey(index))
+            if (_soundSequenceTable.ContainsKey(index))
             {
-                var replaceBytes = _enableQIETable[index];
+                var replaceBytes = _soundSequenceTable[index];
                 this.AddCommands(replaceBytes);
             }
         }
