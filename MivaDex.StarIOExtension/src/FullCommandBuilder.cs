@@ -63,7 +63,7 @@ internal class FullCommandBuilder : CommandBuilderBase
 	/// </summary>
 	public override void AppendLineFeed(int line)
 	{
-		LineFeedCommands.WriteJustification(CommandBytes, line);
+		LineFeedCommands.WriteLineFeedCount(CommandBytes, line);
 	}
 
 	public override void AppendUnitFeed(int unit)
@@ -96,7 +96,7 @@ internal class FullCommandBuilder : CommandBuilderBase
 
 	public override void AppendMultiple(int width, int height)
 	{
-		TextCommands.SetPrintAreaAndHighlight(CommandBytes, width, height);
+		TextCommands.SetCharacterExpansionAndHighlight(CommandBytes, width, height);
 	}
 
 	public override void AppendUnderLine(bool underLine)

@@ -19,7 +19,7 @@ internal class LineFeedCommands
     /// Clamps to 0..127, and writes nothing when the count is 0. For example, 200 becomes ESC a
     /// 0x7F and -3 emits nothing.
     /// </summary>
-    public static void WriteJustification(List<byte> commands, int line)
+    public static void WriteLineFeedCount(List<byte> commands, int line)
     {
         int number = line;
 
@@ -38,7 +38,7 @@ internal class LineFeedCommands
             commands.AddRange(new byte[] {CommandBytes.EscapeByte, 0x61, (byte)number});
         }
     }
-    public static void WriteJustificationNoOp(List<byte> commands, int line)
+    public static void WriteLineFeedCountNoOp(List<byte> commands, int line)
     {
     }
     /// <summary>

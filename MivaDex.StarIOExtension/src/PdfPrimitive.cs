@@ -32,7 +32,7 @@ static class LogoCommands
     /// Appends the two-byte key-code logo command with separate X and Y magnification bytes taken
     /// from the size. Double width sets X to 2, and double height sets Y to 2.
     /// </summary>
-    public static void DefineLogo(List<Byte> commands, LogoSize size, int logoNumber)
+    public static void PrintLogoByKeyCode(List<Byte> commands, LogoSize size, int logoNumber)
     {
         Dictionary<LogoSize, byte> sizeXDictionary = new Dictionary<LogoSize, Byte> { { LogoSize.Normal, 0x01 }, { LogoSize.DoubleWidth, 0x02 }, { LogoSize.DoubleHeight, 0x01 }, { LogoSize.DoubleWidthDoubleHeight, 0x02 } };
         Dictionary<LogoSize, byte> sizeYDictionary = new Dictionary<LogoSize, Byte> { { LogoSize.Normal, 0x01 }, { LogoSize.DoubleWidth, 0x01 }, { LogoSize.DoubleHeight, 0x02 }, { LogoSize.DoubleWidthDoubleHeight, 0x02 } };
@@ -130,7 +130,7 @@ static class LogoCommands
 
 static class TextCommands
 {
-    public static void SetPrintArea(List<Byte> commands, int columns, int rows)
+    public static void SetCharacterExpansion(List<Byte> commands, int columns, int rows)
     {
         int tmp_columns = columns;
         
@@ -164,7 +164,7 @@ static class TextCommands
         commands.AddRange(new byte[] { CommandBytes.EscapeByte, 0x57, (byte)tmp_columns, CommandBytes.EscapeByte, 0x68, (byte)tmp_rows }); // ESC W n1 ESC h n2
     }
 
-    public static void NoOpTextArea(List<Byte> commands, int columns, int rows)
+    public static void NoOpCharacterExpansion(List<Byte> commands, int columns, int rows)
     {
     }
 
@@ -209,7 +209,7 @@ static class TextCommands
     /// <summary>
     /// Both factors are clamped to 1..2 here.
     /// </summary>
-    public static void SetPrintAreaAndHighlight(List<Byte> commands, int columns, int rows)
+    public static void SetCharacterExpansionAndHighlight(List<Byte> commands, int columns, int rows)
     {
         int tmp_columns = columns;
         
@@ -321,12 +321,12 @@ static class RasterRectCommands
 
 static class ControlCommands
 {
-    public static void SendModeSeven(List<Byte> commands)
+    public static void SendEndPageMode(List<Byte> commands)
     {
         commands.AddRange(new byte[] { CommandBytes.EscapeByte, CommandBytes.GroupSeparatorByte, 0x50, 0x37 }); // ESC GS P 7
     }
 
-    public static void NoOpModeSeven(List<Byte> commands)
+    public static void NoOpEndPageMode(List<Byte> commands)
     {
     }
 

@@ -65,7 +65,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 
 	public override void AppendLineFeed(int line)
 	{
-		LineFeedCommands.WriteJustification(CommandBytes, line);
+		LineFeedCommands.WriteLineFeedCount(CommandBytes, line);
 	}
 
 	public override void AppendUnitFeed(int unit)
@@ -95,7 +95,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 
 	public override void AppendMultiple(int width, int height)
 	{
-		TextCommands.SetPrintArea(CommandBytes, width, height);
+		TextCommands.SetCharacterExpansion(CommandBytes, width, height);
 	}
 
 	public override void AppendUnderLine(bool underLine)
@@ -105,7 +105,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 
 	public override void AppendLogo(LogoSize size, int number)
 	{
-		LogoCommands.DefineLogo(CommandBytes, size, number);
+		LogoCommands.PrintLogoByKeyCode(CommandBytes, size, number);
 	}
 
 	public override void AppendAbsolutePosition(int position)
@@ -210,7 +210,7 @@ internal class PrintCommandBuilder : CommandBuilderBase
 	public override void EndPageMode()
 	{
 		// Leaves page mode. Bitmaps appended after this return to block encoding.
-		ControlCommands.SendModeSeven(CommandBytes);
+		ControlCommands.SendEndPageMode(CommandBytes);
 		pageMode = false;
 	}
 

@@ -57,7 +57,7 @@ internal class ReducedCommandBuilder : CommandBuilderBase
 
 	public override void AppendLineFeed(int line)
 	{
-		LineFeedCommands.WriteJustificationNoOp(CommandBytes, line);
+		LineFeedCommands.WriteLineFeedCountNoOp(CommandBytes, line);
 	}
 
 	public override void AppendUnitFeed(int unit)
@@ -92,7 +92,7 @@ internal class ReducedCommandBuilder : CommandBuilderBase
 
 	public override void AppendMultiple(int width, int height)
 	{
-		TextCommands.NoOpTextArea(CommandBytes, width, height);
+		TextCommands.NoOpCharacterExpansion(CommandBytes, width, height);
 	}
 
 	public override void AppendUnderLine(bool underLine)
@@ -194,7 +194,7 @@ internal class ReducedCommandBuilder : CommandBuilderBase
 
 	public override void EndPageMode()
 	{
-        ControlCommands.NoOpModeSeven(CommandBytes);
+        ControlCommands.NoOpEndPageMode(CommandBytes);
 	}
 
 	public override void AppendPageModeVerticalAbsolutePosition(int position)
